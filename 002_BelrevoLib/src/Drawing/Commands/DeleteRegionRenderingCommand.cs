@@ -1,0 +1,49 @@
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Drawing.Drawing2D;
+
+namespace Belrevo.Lib.Drawing.Commands
+{
+    public class DeleteRegionRenderingCommand : AbstractRenderingCommand
+    {
+        private Region deleteRegion;
+
+        public DeleteRegionRenderingCommand(Region deleteRegion)
+        {
+            this.deleteRegion = deleteRegion;
+        }
+
+        public override void Dispose()
+        {
+            deleteRegion.Dispose();
+        }
+
+
+        public override bool HasClipRegion
+        {
+            get { return true; }
+        }
+
+        public override bool IsExclusionClip
+        {
+            get { return true; }
+        }
+
+        public override Region GenerateClip()
+        {
+            // A copy, so the caller can dispose it while deleteRegion stays valid until Dispose.
+            return deleteRegion.Clone();
+        }
+
+        public override void Render(Graphics g)
+        {
+            base.Render(g);
+            // SourceCopy writes the transparent colour over the pixels; under SourceOver a
+            // transparent fill would leave them unchanged. The mode is reset so later drawing
+            // blends again.
+            g.CompositingMode = CompositingMode.SourceCopy;
+            g.FillRegion(Brushes.Transparent, deleteRegion);
+            g.CompositingMode = CompositingMode.SourceOver;
+        }
+    }
+}
