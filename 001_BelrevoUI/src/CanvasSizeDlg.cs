@@ -44,7 +44,7 @@ namespace Belrevo.UI
 		/// The unit the width and height boxes are shown in. It is kept equal to the combo's
 		/// selection.
 		/// </summary>
-		private ProjectMeasurementUnitType unitType = ProjectMeasurementUnitType.Pixels;
+		private ProjectMeasurementUnitType unitType = ProjectMeasurementUnitType.PIXELS;
 		/// <summary>
 		/// Canvas size in pixels at the last offset update. The next offset shift is measured from
 		/// it.
@@ -454,7 +454,7 @@ namespace Belrevo.UI
 			}
 			set
 			{
-				double theWidth = MetricConverter.ConvertValue( value, ProjectMeasurementUnitType.Pixels, unitType );
+				double theWidth = MetricConverter.ConvertValue( value, ProjectMeasurementUnitType.PIXELS, unitType );
 				width.Text = theWidth.ToString();
 			}
 		}
@@ -468,7 +468,7 @@ namespace Belrevo.UI
 			}
 			set
 			{
-				double theHeight = MetricConverter.ConvertValue( value, ProjectMeasurementUnitType.Pixels, unitType );
+				double theHeight = MetricConverter.ConvertValue( value, ProjectMeasurementUnitType.PIXELS, unitType );
 				height.Text = theHeight.ToString();
 			}
 		}

@@ -798,7 +798,7 @@ namespace Belrevo.UI
 			// 
 			// toolsControl1
 			// 
-			this.toolsControl1.CurrentTool = Belrevo.Lib.DataObjects.ToolType.Select;
+			this.toolsControl1.CurrentTool = Belrevo.Lib.DataObjects.ToolType.SELECT;
 			this.toolsControl1.Location = new System.Drawing.Point(4, 176);
 			this.toolsControl1.Name = "toolsControl1";
 			this.toolsControl1.Size = new System.Drawing.Size(120, 264);
@@ -806,7 +806,7 @@ namespace Belrevo.UI
 			// 
 			// toolSettingsControl1
 			// 
-			this.toolSettingsControl1.CurrentTool = Belrevo.Lib.DataObjects.ToolType.Select;
+			this.toolSettingsControl1.CurrentTool = Belrevo.Lib.DataObjects.ToolType.SELECT;
 			this.toolSettingsControl1.Location = new System.Drawing.Point(4, 448);
 			this.toolSettingsControl1.Name = "toolSettingsControl1";
 			this.toolSettingsControl1.PenSize = 1;
@@ -931,7 +931,7 @@ namespace Belrevo.UI
 		{
 			SetMenus();
 
-			this.toolSettingsControl1.CurrentTool = ToolType.Select;
+			this.toolSettingsControl1.CurrentTool = ToolType.SELECT;
 
 			if (filenameToLoadOnOpen.Length > 0)
 				OpenDocument(filenameToLoadOnOpen);
@@ -1004,7 +1004,7 @@ namespace Belrevo.UI
 			// previous tool.
 			if (e.KeyCode == Keys.Escape)
 			{
-				if (GlobalApplicationSettings.ToolControl.CurrentTool == ToolType.Eyedropper)
+				if (GlobalApplicationSettings.ToolControl.CurrentTool == ToolType.DROPPER)
 				{
 					GlobalApplicationSettings.ColorWheelControl.ResetTestColor() ;
 					// LastTool is restored before the buttons are re-enabled.
@@ -1174,7 +1174,7 @@ namespace Belrevo.UI
 		private bool LoadNewProjectDlg()
 		{
 			NewProjectDlg mdlg = new NewProjectDlg() ;
-			mdlg.MeasurementUnit = ProjectMeasurementUnitType.Pixels ;
+			mdlg.MeasurementUnit = ProjectMeasurementUnitType.PIXELS ;
 			// The dialog starts with the size used last time, and the chosen size is stored back
 			// below for the next new stencil.
 			mdlg.Width = GlobalApplicationSettings.DocumentSize.Width ;
@@ -1313,7 +1313,7 @@ namespace Belrevo.UI
 				
 				// hack to keep tool settings visible since layerinfo/layerview has dock 
 				// = fill, and they get to the top
-				GlobalApplicationSettings.ToolControl.CurrentTool = ToolType.Select;
+				GlobalApplicationSettings.ToolControl.CurrentTool = ToolType.SELECT;
 			}
 		}
 
@@ -1353,7 +1353,7 @@ namespace Belrevo.UI
 
 			// create new document
 			ProjectDocument doc = new ProjectDocument( "Untitled " + GlobalApplicationSettings.GetUntitledNumber(), 
-				bitmap.Width, bitmap.Height, ProjectMeasurementUnitType.Pixels) ;
+				bitmap.Width, bitmap.Height, ProjectMeasurementUnitType.PIXELS) ;
 			GlobalApplicationSettings.ProjectObjects.Add( doc ) ;
 
 			// draw intil layer first

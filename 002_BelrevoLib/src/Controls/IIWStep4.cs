@@ -405,10 +405,15 @@ namespace Belrevo.Lib.Controls
 			get {
 				return so;
 			}
+			set {
+				if (value == null)
+					return;
+				so = value;
+			}
 		}
 		private void RenderImage() 
 		{
-			this.Cursor = Cursors.WaitCursor;
+			this.Cursor = System.Windows.Forms.Cursors.WaitCursor;
 			Bitmap finalImage = FinalImage;
 			// The picture box never shrinks below the 608 × 448 work panel. As a result, the panel
 			// only scrolls for larger images.
@@ -421,7 +426,7 @@ namespace Belrevo.Lib.Controls
 			else
 				pictureBox1.Height = finalImage.Height;
 			pictureBox1.Image = finalImage;
-			this.Cursor = Cursors.Default;
+			this.Cursor = System.Windows.Forms.Cursors.Default;
 		}
 
 		private void toolSizeUpDown_ValueChanged(object sender, System.EventArgs e)

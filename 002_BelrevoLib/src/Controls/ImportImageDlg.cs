@@ -216,7 +216,7 @@ namespace Belrevo.Lib.Controls {
 				this.finishButton.Enabled = false;
 			}
 			else if (stepIndex == 3) {
-				Cursor = Cursors.WaitCursor;
+				Cursor = System.Windows.Forms.Cursors.WaitCursor;
 				stepIndex--;
 				this.iiwStep11.Visible = false;
 				this.iiwStep21.Visible = true;
@@ -227,7 +227,7 @@ namespace Belrevo.Lib.Controls {
 				// Carries the step 3 object back so step 2 shows its current state.
 				this.iiwStep21.DataObject = this.iiwStep31.DataObject;
 				this.finishButton.Enabled = false;
-				Cursor = Cursors.Default;
+				Cursor = System.Windows.Forms.Cursors.Default;
 			}
 			else if (stepIndex == 4) {
 				stepIndex--;
@@ -265,7 +265,7 @@ namespace Belrevo.Lib.Controls {
 				this.finishButton.Enabled = false;
 			} 
 			else if (stepIndex == 2) {
-				Cursor = Cursors.WaitCursor;
+				Cursor = System.Windows.Forms.Cursors.WaitCursor;
 				stepIndex++;
 				iiwStep31.DataObject = iiwStep21.DataObject;
 				this.iiwStep11.Visible = false;
@@ -275,7 +275,7 @@ namespace Belrevo.Lib.Controls {
 				this.backbutton.Enabled = true;
 				this.nextButton.Enabled = true;
 				this.finishButton.Enabled = false;
-				Cursor = Cursors.Default;
+				Cursor = System.Windows.Forms.Cursors.Default;
 			}
 			else if (stepIndex == 3) {
 				stepIndex++;

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using Crownwood.Magic.Docking;
 using System.ComponentModel;
 
 using Belrevo.Lib.DataObjects;

@@ -83,7 +83,7 @@ namespace Belrevo.Lib.Controls
 
 			// The wait cursor covers building and rendering the command and is reset after the
 			// view refresh.
-			this.Cursor = Cursors.WaitCursor;
+			this.Cursor = System.Windows.Forms.Cursors.WaitCursor;
 
 			if (GlobalApplicationSettings.CurrentView.CurrentLayer is RasterLayer)
 			{
@@ -111,7 +111,7 @@ namespace Belrevo.Lib.Controls
 
 			GlobalApplicationSettings.CurrentView.Refresh(true);
 
-			this.Cursor = Cursors.Default;
+			this.Cursor = System.Windows.Forms.Cursors.Default;
 
 			if (GlobalApplicationSettings.CurrentView != null)
 				GlobalApplicationSettings.CurrentView.Focus();

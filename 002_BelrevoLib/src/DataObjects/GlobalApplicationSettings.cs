@@ -25,6 +25,16 @@ namespace Belrevo.Lib.DataObjects
         /// </summary>
         public const string VERSION = "E";
 
+        /// <summary>
+        /// The status bar panels, in the order the main window adds them.
+        /// </summary>
+        public enum PANELS
+        {
+            MSG,
+            SIZE,
+            POSN
+        }
+
 
         /// <summary>
         /// Gets or sets the collection of MaterialItem's that are viewable in the application.
@@ -74,17 +84,17 @@ namespace Belrevo.Lib.DataObjects
         /// <summary>
         /// Gets or sets the current grid width for the <see cref="CurrentView"/>.
         /// </summary>
-        public static int GridWidth;
+        public static int GridWidth = 96;
 
         /// <summary>
         /// Gets or sets the current grid height for the <see cref="CurrentView"/>.
         /// </summary>
-        public static int GridHeight;
+        public static int GridHeight = 96;
 
         /// <summary>
         /// Gets or sets the current app ShowGrid so layered form can know about showing grids or not.
         /// </summary>
-        public static bool ShowGrid;
+        public static bool ShowGrid = true;
 
         /// <summary>
         /// The application's Status Bar, sometimes it'll not be visible.
@@ -94,7 +104,7 @@ namespace Belrevo.Lib.DataObjects
         /// <summary>
         /// the RecentColors is a list of 14 recently selected colors
         /// </summary>
-        public static Color[] RecentColors;
+        public static Color[] RecentColors = new Color[14];
 
         /// <summary>
         /// Gets or sets the index for the most recent color selected in the
@@ -105,7 +115,7 @@ namespace Belrevo.Lib.DataObjects
         /// <summary>
         /// Gets or Set the pen size the user had.
         /// </summary>
-        public static int PenSize;
+        public static int PenSize = 1;
 
         /// <summary>
         /// Gets or sets the eraser head type user last had.
@@ -121,7 +131,7 @@ namespace Belrevo.Lib.DataObjects
         /// Gets or sets the current set brush
         /// that the painter uses to paint with.
         /// </summary>
-        public static BelrevoBrush CurrentBrush;
+        public static BelrevoBrush CurrentBrush = new BelrevoBrush(Color.Black);
 
         /// <summary>
         /// Gets or sets the current document referrence.
@@ -131,7 +141,7 @@ namespace Belrevo.Lib.DataObjects
         /// <summary>
         /// Gets or sets a DocumentSize currently being viewed/edited.
         /// </summary>
-        public static Size DocumentSize;
+        public static Size DocumentSize = new Size(640, 480);
 
         /// <summary>
         /// Gets or Sets the default DrawingShapeType.
@@ -146,7 +156,7 @@ namespace Belrevo.Lib.DataObjects
         /// <summary>
         /// Gets or sets the default Drawing Shape Pen Size.
         /// </summary>
-        public static int DrawingShapePenSize;
+        public static int DrawingShapePenSize = 1;
 
         /// <summary>
         /// Gets or sets whether or not we are filling Drawing Shapes.
@@ -161,7 +171,7 @@ namespace Belrevo.Lib.DataObjects
         /// <summary>
         /// The 4 most recently accessed files.
         /// </summary>
-        public static string[] RecentFiles;
+        public static string[] RecentFiles = new string[4];
 
         /// <summary>
         /// Gets or sets the recorded main window rectangle.
@@ -181,12 +191,12 @@ namespace Belrevo.Lib.DataObjects
         /// <summary>
         /// Gets or sets whether or not canvas can adjust canvas size when you want to drag canvas outside the window.
         /// </summary>
-        public static bool CanvasResize;
+        public static bool CanvasResize = true;
 
         /// <summary>
         /// The collection of projects open by the application.
         /// </summary>
-        public static ProjectDocumentCollection ProjectObjects;
+        public static ProjectDocumentCollection ProjectObjects = new ProjectDocumentCollection();
 
 
         /// <summary>

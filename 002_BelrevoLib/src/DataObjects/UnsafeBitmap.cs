@@ -157,6 +157,52 @@ namespace Belrevo.Lib.DataObjects
 			{ return (byte)((n >> 8) & 0xFF); }
 		#endregion
 
+		#region Flood fill
+		/// <summary>
+		/// Fills the area of pt's colour in image (not this wrapper's bitmap) and returns the
+		/// bounds of what was filled.
+		/// </summary>
+		public unsafe Rectangle FloodFill(Bitmap image, Point pt, Color c)
+		{
+			BitmapData data = image.LockBits(new Rectangle(0, 0, image.Width, image.Height), ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
+			pixelsChecked = new bool[image.Width, image.Height];
+			Fill((byte*)data.Scan0.ToPointer(), data.Stride, image.Size, pt, c);
+			image.UnlockBits(data);
+			return Rectangle.FromLTRB(fillBounds[0], fillBounds[1], fillBounds[2] + 1, fillBounds[3] + 1);
+		}
+
+		/// <summary>
+		/// Fills the area of pt's colour in this bitmap and returns the map of the pixels filled.
+		/// </summary>
+		public bool[,] FloodFill(Point pt, Color c)
+		{
+			bool[,] area = new bool[bitmap.Width, bitmap.Height];
+			FloodFill(pt, c, area);
+			return area;
+		}
+
+		/// <summary>
+		/// Fills the area of pt's colour in this bitmap, adding the pixels filled to area; pixels
+		/// already in area are not filled again.
+		/// </summary>
+		public unsafe void FloodFill(Point pt, Color c, bool[,] area)
+		{
+			LockBitmap();
+			pixelsChecked = area;
+			Fill(pBase, width, bitmap.Size, pt, c);
+			UnlockBitmap();
+		}
+
+		private unsafe void Fill(byte* scan0, int stride, Size size, Point pt, Color c)
+		{
+			fillColor = BGRA(c.B, c.G, c.R, c.A);
+			fillBounds[0] = fillBounds[1] = int.MaxValue;
+			fillBounds[2] = fillBounds[3] = int.MinValue;
+			int startColor = *(int*)(scan0 + CoordsToIndex(pt.X, pt.Y, stride));
+			LinearFloodFill4(scan0, pt.X, pt.Y, size, stride, (byte*)&startColor);
+		}
+		#endregion
+
 		#region Line flood fill
 		//Fast flood fill algorithm
 		private unsafe void LinearFloodFill4(byte* scan0, int x, int y, Size bmpsize, int stride, byte *startcolor)

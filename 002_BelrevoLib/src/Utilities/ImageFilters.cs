@@ -407,6 +407,32 @@ namespace Belrevo.Lib.Utilities
 		}
 
 
+		/// <summary>
+		/// The image as 8-bit grey levels indexed [x, y], with the count of pixels at each level
+		/// added to levels (256 entries). Grey weighs red, green and blue 299, 587 and 114 parts per
+		/// 1000.
+		/// </summary>
+		public static unsafe int[,] GetGreyScaleImageData(UnsafeBitmap image, int[] levels)
+		{
+			int w = image.Bitmap.Width;
+			int h = image.Bitmap.Height;
+			int[,] grey = new int[w, h];
+			image.LockBitmap();
+			for (int y = 0; y < h; y++)
+			{
+				PixelData* p = image.PixelAt(0, y);
+				for (int x = 0; x < w; x++)
+				{
+					int level = (299 * p->red + 587 * p->green + 114 * p->blue) / 1000;
+					grey[x, y] = level;
+					levels[level]++;
+					p++;
+				}
+			}
+			image.UnlockBitmap();
+			return grey;
+		}
+
 		//=======================================================
 		// FloodFill
 		//

@@ -1,6 +1,7 @@
 #region Using directives
 
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Drawing.Drawing2D;
@@ -172,7 +173,7 @@ namespace Belrevo.Lib.Drawing.Layers
 			string s = "";
 			// A textured brush is saved by material reference instead of a colour, so the two
 			// forms carry different elements.
-			if (!brush.Texture)
+			if (!brush.IsMaterial)
 			{
 				// Start the xml string.
 				s = "\r\n<Layer layerType='vector'>" +
@@ -538,6 +539,252 @@ namespace Belrevo.Lib.Drawing.Layers
 
 				currentPath = newPath; // Replace the path with the path.
 			}
+		}
+
+		/// <summary>
+		/// Applies a command to the path, pen, brush and fill of this layer, then draws the layer
+		/// again. A command that does not change the shape only redraws it.
+		/// </summary>
+		private void DoRenderingCommand(AbstractRenderingCommand cmd)
+		{
+			if (cmd is PathRenderingCommand)
+			{
+				SetupFromCommand((PathRenderingCommand)cmd);
+				return;
+			}
+
+			if (cmd is ModifyVectorRenderingCommand)
+			{
+				ModifyVectorRenderingCommand mCmd = (ModifyVectorRenderingCommand)cmd;
+				if (mCmd.Action == ModifyVectorRenderingCommand.INSERT_LINE) InsertLine(mCmd.Index, mCmd.Point);
+				else if (mCmd.Action == ModifyVectorRenderingCommand.INSERT_CURVE) InsertCurve(mCmd.Index, mCmd.Point);
+				else if (mCmd.Action == ModifyVectorRenderingCommand.CONVERT_TO_LINE) ConvertToLine(mCmd.Index, mCmd.Point);
+				else if (mCmd.Action == ModifyVectorRenderingCommand.CONVERT_TO_CURVE) ConvertToCurve(mCmd.Index);
+				else if (mCmd.Action == ModifyVectorRenderingCommand.DELETE_POINT) DeletePoint(mCmd.Point);
+				else ReplacePath(mCmd.Path.PathPoints, mCmd.Path.PathTypes);
+			}
+			else if (cmd is MatrixVectorCommand)
+				currentPath.Transform(((MatrixVectorCommand)cmd).Matrix);
+			else if (cmd is VectorAttributesCommand)
+			{
+				VectorAttributesCommand aCmd = (VectorAttributesCommand)cmd;
+				if (aCmd.LineWidth > 0) pen.Width = aCmd.LineWidth;
+				if (aCmd.Brush != null) SetBrush(aCmd.Brush);
+				filled = aCmd.Filled;
+				SetClosed(aCmd.Closed);
+			}
+			else if (cmd is FillVectorRenderingCommand)
+			{
+				SetBrush(((FillVectorRenderingCommand)cmd).Brush);
+				filled = true;
+			}
+			else if (cmd is FlipMirrorRasterRenderingCommand)
+				TransformPath(FlipMirrorMatrix((FlipMirrorRasterRenderingCommand)cmd));
+			else if (cmd is ChangeCanvasSizeCommand)
+			{
+				ChangeCanvasSizeCommand sCmd = (ChangeCanvasSizeCommand)cmd;
+				Matrix m = new Matrix();
+				m.Translate(sCmd.Offset.X, sCmd.Offset.Y);
+				TransformPath(m);
+				Resize(sCmd.NewWidth, sCmd.NewHeight);
+			}
+			else if (cmd is ResizeCanvasCommand)
+			{
+				ResizeCanvasCommand sCmd = (ResizeCanvasCommand)cmd;
+				Matrix m = new Matrix();
+				m.Scale((float)sCmd.NewWidth / width, (float)sCmd.NewHeight / height);
+				TransformPath(m);
+				Resize(sCmd.NewWidth, sCmd.NewHeight);
+			}
+			else if (cmd is ResizeLayerCommand)
+			{
+				// Scaled about the canvas centre, as a raster layer scales its content.
+				ResizeLayerCommand sCmd = (ResizeLayerCommand)cmd;
+				Matrix m = new Matrix();
+				m.Translate(width / 2f, height / 2f);
+				m.Scale((float)sCmd.NewWidth / width, (float)sCmd.NewHeight / height);
+				m.Translate(-width / 2f, -height / 2f);
+				TransformPath(m);
+			}
+
+			Render(cmd);
+		}
+
+		/// <summary>
+		/// Flip and mirror turn the shape over about the middle of the command's region, or of the
+		/// shape itself when the command has none; rotation turns it about the canvas centre.
+		/// </summary>
+		private Matrix FlipMirrorMatrix(FlipMirrorRasterRenderingCommand cmd)
+		{
+			Matrix m = new Matrix();
+			if (cmd.ModifyActionType == ModifyActionType.ROTATE)
+			{
+				m.RotateAt((float)cmd.Degrees, new PointF(width / 2, height / 2));
+				return m;
+			}
+
+			Region r = cmd.GenerateClip();
+			RectangleF bounds = (r == null) ? currentPath.GetBounds() : r.GetBounds(localBuffer);
+			if (r != null) r.Dispose();
+
+			PointF centre = new PointF(bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2);
+			m.Translate(centre.X, centre.Y);
+			if (cmd.ModifyActionType == ModifyActionType.FLIP) m.Scale(1, -1);
+			else m.Scale(-1, 1);
+			m.Translate(-centre.X, -centre.Y);
+			return m;
+		}
+
+		private void TransformPath(Matrix m)
+		{
+			currentPath.Transform(m);
+			m.Dispose();
+		}
+
+		/// <summary>
+		/// Gives the layer a canvas of a new size.
+		/// </summary>
+		private void Resize(int newWidth, int newHeight)
+		{
+			width = newWidth;
+			height = newHeight;
+			SetupBuffersAndDevices();
+		}
+
+		/// <summary>
+		/// The pen takes the brush's colour, or its texture, at the pen's width.
+		/// </summary>
+		private void SetBrush(BelrevoBrush newBrush)
+		{
+			float lineWidth = pen.Width;
+			brush.Dispose();
+			brush = newBrush.Clone();
+			pen.Dispose();
+			pen = PathRenderingCommand.MakePen(brush, lineWidth);
+		}
+
+		/// <summary>
+		/// Sets or clears the close flag of the last point.
+		/// </summary>
+		private void SetClosed(bool closed)
+		{
+			byte[] types = currentPath.PathTypes;
+			int last = types.Length - 1;
+			if (closed) types[last] = (byte)(types[last] | (byte)PathPointType.CloseSubpath);
+			else types[last] = (byte)(types[last] & ~(byte)PathPointType.CloseSubpath);
+			ReplacePath(currentPath.PathPoints, types);
+		}
+
+		private static bool IsCurve(byte type)
+		{
+			return (type & (byte)PathPointType.PathTypeMask) == (byte)PathPointType.Bezier3;
+		}
+
+		private void ReplacePath(PointF[] points, byte[] types)
+		{
+			currentPath.Dispose();
+			currentPath = new GraphicsPath(points, types);
+		}
+
+		/// <summary>
+		/// The two control points of a curve that starts as the straight line from p1 to p2, a
+		/// third and two thirds along it.
+		/// </summary>
+		private static PointF[] StraightCurve(PointF p1, PointF p2)
+		{
+			return new PointF[] {
+				new PointF(p1.X + (p2.X - p1.X) / 3, p1.Y + (p2.Y - p1.Y) / 3),
+				new PointF(p1.X + 2 * (p2.X - p1.X) / 3, p1.Y + 2 * (p2.Y - p1.Y) / 3) };
+		}
+
+		/// <summary>
+		/// Adds a curve to insertPt before insertIdx, so the segment there runs from the point
+		/// before it to insertPt and goes on as it was. An index equal to the point count adds it
+		/// after the last point and closes the shape from there.
+		/// </summary>
+		private void InsertCurve(int insertIdx, PointF insertPt)
+		{
+			List<PointF> points = new List<PointF>(currentPath.PathPoints);
+			List<byte> types = new List<byte>(currentPath.PathTypes);
+			byte endType = (byte)PathPointType.Bezier3;
+			if (insertIdx >= points.Count)
+			{
+				insertIdx = points.Count;
+				types[insertIdx - 1] = (byte)(types[insertIdx - 1] & ~(byte)PathPointType.CloseSubpath);
+				endType |= (byte)PathPointType.CloseSubpath;
+			}
+
+			PointF[] control = StraightCurve(points[insertIdx - 1], insertPt);
+			points.InsertRange(insertIdx, new PointF[] { control[0], control[1], insertPt });
+			types.InsertRange(insertIdx, new byte[] { (byte)PathPointType.Bezier3, (byte)PathPointType.Bezier3, endType });
+			ReplacePath(points.ToArray(), types.ToArray());
+		}
+
+		/// <summary>
+		/// Makes the line that ends at insertIdx a curve, still straight until its control points
+		/// are moved. The closing line of a closed shape (an index equal to the point count)
+		/// becomes a curve back to the first point.
+		/// </summary>
+		private void ConvertToCurve(int insertIdx)
+		{
+			List<PointF> points = new List<PointF>(currentPath.PathPoints);
+			List<byte> types = new List<byte>(currentPath.PathTypes);
+			if (insertIdx >= points.Count)
+			{
+				int last = points.Count - 1;
+				types[last] = (byte)(types[last] & ~(byte)PathPointType.CloseSubpath);
+				PointF[] closing = StraightCurve(points[last], points[0]);
+				points.AddRange(new PointF[] { closing[0], closing[1], points[0] });
+				types.AddRange(new byte[] { (byte)PathPointType.Bezier3, (byte)PathPointType.Bezier3, (byte)PathPointType.Bezier3 | (byte)PathPointType.CloseSubpath });
+			}
+			else
+			{
+				if ((types[insertIdx] & (byte)PathPointType.PathTypeMask) != (byte)PathPointType.Line)
+					return;
+				PointF[] control = StraightCurve(points[insertIdx - 1], points[insertIdx]);
+				types[insertIdx] = (byte)((byte)PathPointType.Bezier3 | (types[insertIdx] & (byte)PathPointType.CloseSubpath));
+				points.InsertRange(insertIdx, control);
+				types.InsertRange(insertIdx, new byte[] { (byte)PathPointType.Bezier3, (byte)PathPointType.Bezier3 });
+			}
+			ReplacePath(points.ToArray(), types.ToArray());
+		}
+
+		/// <summary>
+		/// Removes the point whose marker (a 6 x 6 square on it) holds pt. A point of a curve takes
+		/// its whole curve with it. The close flag moves to the new last point, and a removed first
+		/// point makes the next one the start.
+		/// </summary>
+		private void DeletePoint(PointF pt)
+		{
+			List<PointF> points = new List<PointF>(currentPath.PathPoints);
+			List<byte> types = new List<byte>(currentPath.PathTypes);
+
+			int idx = -1;
+			for (int i = 0; i < points.Count && idx < 0; i++)
+				if (new RectangleF((int)points[i].X - 3, (int)points[i].Y - 3, 6, 6).Contains(pt)) idx = i;
+			if (idx < 0) return;
+
+			// Curves follow the start point in threes; the start point takes the control points
+			// of a curve after it along.
+			int first = 0;
+			int count = ((types.Count > 1) && IsCurve(types[1])) ? 3 : 1;
+			for (int i = 1; i < types.Count && first == 0 && idx > 0; i += IsCurve(types[i]) ? 3 : 1)
+			{
+				if (idx >= i && idx < i + (IsCurve(types[i]) ? 3 : 1))
+				{
+					first = i;
+					count = IsCurve(types[i]) ? 3 : 1;
+				}
+			}
+
+			byte closeFlag = (byte)(types[types.Count - 1] & (byte)PathPointType.CloseSubpath);
+			points.RemoveRange(first, count);
+			types.RemoveRange(first, count);
+			if (points.Count == 0) return;
+
+			types[0] = (byte)PathPointType.Start;
+			types[types.Count - 1] = (byte)(types[types.Count - 1] | closeFlag);
+			ReplacePath(points.ToArray(), types.ToArray());
 		}
 		#endregion
 	}

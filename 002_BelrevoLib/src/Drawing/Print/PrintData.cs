@@ -49,6 +49,17 @@ namespace Belrevo.Lib.Drawing.Print
 		// Vector / Filling stuff
 		private int outline;
 
+		/// <summary>
+		/// Print settings of a document; the print document prints the images Prepare makes.
+		/// </summary>
+		public PrintData(ProjectDocument doc)
+		{
+			this.doc = doc;
+			printImages = new ArrayList();
+			printDocument = new System.Drawing.Printing.PrintDocument();
+			printDocument.PrintPage += new PrintPageEventHandler(printDocument_PrintPage);
+		}
+
 		#region Properties
 		public int ColorOption
 		{
@@ -159,6 +170,68 @@ namespace Belrevo.Lib.Drawing.Print
 					}
 				}
 			}
+		}
+
+		/// <summary>
+		/// Prints the prepared images in order at their size (a stencil pixel is 1/96 inch), an
+		/// image larger than the page going on over as many pages as it needs, left to right
+		/// then top to bottom. With FitToPage each image is scaled to fit one page.
+		/// </summary>
+		private void printDocument_PrintPage(object sender, PrintPageEventArgs e)
+		{
+			if (!stillPrinting)
+			{
+				stillPrinting = true;
+				printImageIdx = 0;
+				currentOffset = new Point(0, 0);
+				lastPageCount = 0;
+			}
+			lastPageCount++;
+
+			if (printImages.Count == 0)
+			{
+				e.HasMorePages = false;
+				stillPrinting = false;
+				return;
+			}
+
+			currentPrintImage = (Bitmap)printImages[printImageIdx];
+			Rectangle area = useMargins ? e.MarginBounds : e.PageBounds;
+			// Page units are hundredths of an inch.
+			float scale = (float)(100.0 / MetricConverter.PixelsPerInch);
+			bool imageDone = true;
+
+			if (fitToPage)
+			{
+				scale = System.Math.Min((float)area.Width / currentPrintImage.Width, (float)area.Height / currentPrintImage.Height);
+				e.Graphics.DrawImage(currentPrintImage, area.X, area.Y, currentPrintImage.Width * scale, currentPrintImage.Height * scale);
+			}
+			else
+			{
+				// The part of the image that fits on this page, in image pixels.
+				int pageWidth = (int)(area.Width / scale);
+				int pageHeight = (int)(area.Height / scale);
+				Rectangle part = Rectangle.Intersect(new Rectangle(currentOffset, new Size(pageWidth, pageHeight)),
+					new Rectangle(0, 0, currentPrintImage.Width, currentPrintImage.Height));
+				e.Graphics.DrawImage(currentPrintImage, new RectangleF(area.X, area.Y, part.Width * scale, part.Height * scale), part, GraphicsUnit.Pixel);
+
+				currentOffset.X += pageWidth;
+				if (currentOffset.X >= currentPrintImage.Width)
+				{
+					currentOffset.X = 0;
+					currentOffset.Y += pageHeight;
+				}
+				imageDone = currentOffset.Y >= currentPrintImage.Height;
+			}
+
+			if (imageDone)
+			{
+				printImageIdx++;
+				currentOffset = new Point(0, 0);
+			}
+
+			e.HasMorePages = printImageIdx < printImages.Count;
+			if (!e.HasMorePages) stillPrinting = false;
 		}
 		#endregion
 	}
