@@ -176,7 +176,7 @@ namespace Belrevo.Lib.DataObjects
         /// <summary>
         /// Gets or sets the recorded main window rectangle.
         /// </summary>
-        public static Rectangle WindowRect;
+        public static Rectangle WindowRect = new Rectangle(0, 0, 1024, 728);
 
         /// <summary>
         /// Gets or sets whether or not the window was maximized before storing <see cref="WindowRect"/>.
