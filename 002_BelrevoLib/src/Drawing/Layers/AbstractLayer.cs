@@ -24,6 +24,11 @@ namespace Belrevo.Lib.Drawing.Layers
 		protected Graphics localBuffer;
 		protected RenderingCommandCollection commands = new RenderingCommandCollection();
 		protected Region currentClipRegion = new Region();
+		/// <summary>
+		/// The size the layer had when its first command was added; a rebuild replays the commands
+		/// from this size.
+		/// </summary>
+		protected Size startSize;
 
 		#region Constructors
 		protected AbstractLayer()
@@ -104,6 +109,7 @@ namespace Belrevo.Lib.Drawing.Layers
 		/// </summary>
 		public virtual void AddRenderingCommand(AbstractRenderingCommand cmd)
 		{
+			if(commands.Count == 0) startSize = new Size(width, height);
 			commands.Add(cmd);
 			cmd.Parent = this;
 		}

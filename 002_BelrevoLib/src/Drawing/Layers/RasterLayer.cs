@@ -148,9 +148,11 @@ namespace Belrevo.Lib.Drawing.Layers
 		public override void RebuildFromCommands(int newWidth, int newHeight)
 		{
 			 // Width and height must be set before SetupBuffersAndDevices, which builds the
-			 // buffers at that size.
-			 width = newWidth;
-			 height = newHeight;
+			 // buffers at that size. The replay starts at the size the first command met, so the
+			 // size commands among them end at newWidth x newHeight and a stencil resize scales
+			 // again what was drawn before it.
+			 width = commands.Count > 0 ? startSize.Width : newWidth;
+			 height = commands.Count > 0 ? startSize.Height : newHeight;
 			 //Calling setup buffers will force a re-draw of all commmands TO the buffer... 
 			 SetupBuffersAndDevices();
 

@@ -349,10 +349,11 @@ namespace Belrevo.Lib.Drawing.Layers
 		/// </summary>
 		public override void RebuildFromCommands(int newWidth, int newHeight)
 		{
-			// Update the canvas size.
-			width = newWidth;
+			// Update the canvas size. The replay starts at the size the first command met, so the
+			// size commands among them end at the new size.
+			width = commands.Count > 0 ? startSize.Width : newWidth;
 			// The buffers are rebuilt at the new size before the commands are replayed into them.
-			height = newHeight;
+			height = commands.Count > 0 ? startSize.Height : newHeight;
 
 			// Re-make the buffer and graphics device.
 			SetupBuffersAndDevices();

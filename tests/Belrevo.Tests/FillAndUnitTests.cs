@@ -1,0 +1,90 @@
+using System.Drawing;
+using Xunit;
+
+using Belrevo.Lib.DataObjects;
+using Belrevo.Lib.Drawing;
+using Belrevo.Lib.Drawing.Commands;
+using Belrevo.Lib.Drawing.Materials;
+
+namespace Belrevo.Tests
+{
+	public class FillAndUnitTests
+	{
+		/// <summary>
+		/// A transparent 20 x 20 canvas with a red ring from 5 to 14.
+		/// </summary>
+		private static Bitmap Ring()
+		{
+			Bitmap b = new Bitmap(20, 20);
+			Graphics g = Graphics.FromImage(b);
+			g.DrawRectangle(Pens.Red, 5, 5, 9, 9);
+			g.Dispose();
+			return b;
+		}
+
+		[Fact]
+		public void FloodFillStaysInsideItsBounds()
+		{
+			Bitmap inside = Ring();
+			new FillRasterRenderingCommand(Color.Blue, new Point(9, 9), new Rectangle(0, 0, 20, 20), null).Render(inside);
+			Assert.Equal(Color.Blue.ToArgb(), inside.GetPixel(6, 13).ToArgb());
+			Assert.Equal(Color.Red.ToArgb(), inside.GetPixel(5, 5).ToArgb());
+			Assert.Equal(0, inside.GetPixel(2, 2).A);
+
+			Bitmap selected = Ring();
+			new FillRasterRenderingCommand(Color.Blue, new Point(9, 9), new Rectangle(0, 0, 20, 20), new Region(new Rectangle(6, 6, 4, 8))).Render(selected);
+			Assert.Equal(Color.Blue.ToArgb(), selected.GetPixel(9, 9).ToArgb());
+			Assert.Equal(0, selected.GetPixel(12, 9).A);
+
+			Bitmap outside = Ring();
+			new FillRasterRenderingCommand(Color.Blue, new Point(25, 3), new Rectangle(0, 0, 20, 20), null).Render(outside);
+			Assert.Equal(0, outside.GetPixel(2, 2).A);
+			Assert.Equal(0, outside.GetPixel(9, 9).A);
+		}
+
+		[Fact]
+		public void MaterialFillRepeatsTheTexture()
+		{
+			Bitmap tile = new Bitmap(2, 1);
+			tile.SetPixel(0, 0, Color.Green);
+			tile.SetPixel(1, 0, Color.Yellow);
+			Bitmap canvas = Ring();
+			new FillRasterRenderingCommand(new MaterialItem("stripes", tile, false, false), new Point(9, 9), new Rectangle(0, 0, 20, 20), null).Render(canvas);
+			Assert.Equal(Color.Green.ToArgb(), canvas.GetPixel(8, 9).ToArgb());
+			Assert.Equal(Color.Yellow.ToArgb(), canvas.GetPixel(9, 9).ToArgb());
+		}
+
+		[Fact]
+		public void FalloutMarksIslandsThatFallOut()
+		{
+			Bitmap sheet = new Bitmap(20, 20);
+			Graphics g = Graphics.FromImage(sheet);
+			g.Clear(Color.Yellow);
+			g.DrawRectangle(Pens.Red, 5, 5, 9, 9);
+			g.Dispose();
+
+			BitmapFiller.ShowHoles(sheet, Color.Yellow, Color.Black, Color.Red, Color.White);
+
+			Assert.Equal(Color.Black.ToArgb(), sheet.GetPixel(9, 9).ToArgb());
+			Assert.Equal(Color.Yellow.ToArgb(), sheet.GetPixel(1, 1).ToArgb());
+			Assert.Equal(Color.White.ToArgb(), sheet.GetPixel(5, 5).ToArgb());
+		}
+
+		[Fact]
+		public void UnitsConvertBothWays()
+		{
+			Assert.Equal(192, MetricConverter.ConvertValueToPixels(2, ProjectMeasurementUnitType.INCHES));
+			Assert.Equal(96, MetricConverter.ConvertValueToPixels(2.54, ProjectMeasurementUnitType.METRIC));
+			Assert.Equal(2.54, MetricConverter.ConvertValue(96, ProjectMeasurementUnitType.PIXELS, ProjectMeasurementUnitType.METRIC), 6);
+			Assert.Equal("1.5 in", MetricConverter.GetSizeString(144, ProjectMeasurementUnitType.INCHES));
+		}
+
+		[Fact]
+		public void OversizeIsShrunkKeepingItsRatio()
+		{
+			Assert.Equal(new Size(100, 50), MetricConverter.ValidateSizesInPixels(400, 200, 100, 100));
+			Assert.Equal(new Size(40, 80), MetricConverter.ValidateSizesInPixels(100, 200, 300, 80));
+			Assert.Equal(new Size(30, 20), MetricConverter.ValidateSizesInPixels(30, 20, 100, 100));
+		}
+	}
+}
