@@ -1020,10 +1020,10 @@ namespace Belrevo.UI
 
 		private void view_Closed(object sender, System.EventArgs e)
 		{
-			// The closing child is still in MdiChildren when Closed fires, so a count of one or
-			// less means the last stencil window is going away. Only then are the current document
-			// and the menus cleared.
-			if( MdiChildren.Length <= 1 )
+			// The last stencil window is going away when no child but the closing one is left
+			// (Mono has already taken the closing child out of MdiChildren when Closed fires).
+			// Only then are the current document and the menus cleared.
+			if( Array.TrueForAll( MdiChildren, child => child == sender ) )
 			{
 				if( GlobalApplicationSettings.CurrentDocument != null )
 					GlobalApplicationSettings.CurrentDocument.Dispose();

@@ -54,7 +54,6 @@ namespace Belrevo.Lib.DataObjects
 			this.height = height;
 			this.measurementUnit = unit;
 
-			LoadMaterials();
 			layers.Add(new RasterLayer(width, height, "Layer " + GetLayerNumber()));
 			printData = new PrintData(this);
 		}
@@ -77,7 +76,6 @@ namespace Belrevo.Lib.DataObjects
 			measurementUnit = (ProjectMeasurementUnitType)int.Parse(root["MeasurementUnit"].InnerText);
 			saveFileName = fileName;
 
-			LoadMaterials();
 			foreach(XmlElement layerXml in root["Layers"].GetElementsByTagName("Layer"))
 			{
 				string name = layerXml["LayerName"].InnerText;
@@ -357,16 +355,6 @@ namespace Belrevo.Lib.DataObjects
 		#endregion
 
 		#region Private Methods
-		/// <summary>
-		/// Every material of the application goes into the document's library, so the pickers
-		/// can make variants from the plain ones.
-		/// </summary>
-		private void LoadMaterials()
-		{
-			for(int i = 0; i < GlobalApplicationSettings.Materials.Count; i++)
-				materialLibrary.Add(GlobalApplicationSettings.Materials[i]);
-		}
-
 		private Bitmap NewBackground(MaterialItem bgMaterial)
 		{
 			Bitmap b = new Bitmap(width, height, PixelFormat.Format32bppArgb);

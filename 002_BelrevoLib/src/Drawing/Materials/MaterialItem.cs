@@ -32,7 +32,8 @@ namespace Belrevo.Lib.Drawing.Materials
 		/// </summary>
 		public MaterialItem(string fileName)
 		{
-			using(Image fileImg = Image.FromFile(fileName))
+			using(FileStream file = File.OpenRead(fileName))
+			using(Image fileImg = Image.FromStream(file))
 				img = ToArgb(fileImg, fileImg.Width, fileImg.Height);
 			name = Path.GetFileNameWithoutExtension(fileName);
 		}
@@ -124,18 +125,13 @@ namespace Belrevo.Lib.Drawing.Materials
 
 		/// <summary>
 		/// Scales a stretched variant again to a new canvas size; the image object is replaced, so
-		/// brushes made from it need a Refresh.
+		/// brushes made from it need a Refresh. The old image is left to whoever still shows it.
 		/// </summary>
 		public void Restretch(int width, int height)
 		{
 			if(!stretched) return;
-			img.Dispose();
 			img = ToArgb(sourceImg, width, height);
-			if(thumbImg != null)
-			{
-				thumbImg.Dispose();
-				thumbImg = null;
-			}
+			thumbImg = null;
 		}
 
 		#region Pixel access
