@@ -57,6 +57,16 @@ namespace Belrevo.Lib.Controls
 		private UndoStack undoStack = null;
 		#endregion
 
+		public IIWStep2()
+		{
+			//
+			// Required for Windows Form Designer support
+			//
+			InitializeComponent();
+			// Holds the states Undo goes back to. DataObject clears it for each new image.
+			undoStack = new UndoStack();
+		}
+
 		protected override void Dispose( bool disposing )
 		{
 			if (disposing && components != null)
@@ -204,6 +214,11 @@ namespace Belrevo.Lib.Controls
 			this.pictureBox1.SizeMode = System.Windows.Forms.PictureBoxSizeMode.CenterImage;
 			this.pictureBox1.TabIndex = 0;
 			this.pictureBox1.TabStop = false;
+			this.pictureBox1.MouseDown += new System.Windows.Forms.MouseEventHandler(this.pictureBox1_MouseDown);
+			this.pictureBox1.MouseMove += new System.Windows.Forms.MouseEventHandler(this.pictureBox1_MouseMove);
+			this.pictureBox1.MouseUp += new System.Windows.Forms.MouseEventHandler(this.pictureBox1_MouseUp);
+			this.pictureBox1.MouseEnter += new System.EventHandler(this.pictureBox1_MouseEnter);
+			this.pictureBox1.MouseLeave += new System.EventHandler(this.pictureBox1_MouseLeave);
 			// 
 			// IIWStep2
 			// 
@@ -289,6 +304,14 @@ namespace Belrevo.Lib.Controls
 			g2.DrawImage(pictureBox1.Image, 0,0, pictureBox1.Image.Width, pictureBox1.Image.Height);
 			RefreshImage(bmp2);
 			this.Cursor = System.Windows.Forms.Cursors.Default;
+		}
+
+		private void pictureBox1_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
+		{
+			// Pressing on the picture starts a crop. The point is in picture box coordinates,
+			// which MouseUp shifts into image coordinates.
+			cropping = true;
+			startCropPos = new Point(e.X, e.Y);
 		}
 
 		private void pictureBox1_MouseMove(object sender, System.Windows.Forms.MouseEventArgs e)

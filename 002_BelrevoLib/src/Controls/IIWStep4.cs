@@ -409,6 +409,15 @@ namespace Belrevo.Lib.Controls
 				if (value == null)
 					return;
 				so = value;
+				// The stencil made in step 3 is what this step colours and sizes.
+				so.Step4Image = so.Step3Image;
+				// The size starts at the stencil's own, shrunk to fit the document if needed.
+				Size sizes = MetricConverter.ValidateSizesInPixels(so.Step4Image.Width, so.Step4Image.Height,
+					GlobalApplicationSettings.CurrentDocument.Width, GlobalApplicationSettings.CurrentDocument.Height);
+				Width = sizes.Width;
+				Height = sizes.Height;
+				// Sets up the wheel and the brightness bar, which renders the preview.
+				InitializeColors();
 			}
 		}
 		private void RenderImage() 
