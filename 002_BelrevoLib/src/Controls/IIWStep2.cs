@@ -253,7 +253,7 @@ namespace Belrevo.Lib.Controls
 				// undo history, and its fitted image becomes the undo base.
 				pictureBox1.Image = ResizeUtility.FitImage(so.Step1Image, pictureBox1.Width, pictureBox1.Height);
 				undoStack.Clear();
-				undoStack.Original = (System.Drawing.Bitmap)pictureBox1.Image;
+				undoStack.Original = (System.Drawing.Bitmap)pictureBox1.Image.Clone();
 				undoButton.Enabled = false;
 			}
 		}
@@ -336,6 +336,8 @@ namespace Belrevo.Lib.Controls
 				Rectangle rect = new Rectangle(startCropPos.X < e.X ? startCropPos.X : e.X, startCropPos.Y < e.Y ? startCropPos.Y : e.Y, Math.Abs(e.X - startCropPos.X), Math.Abs(e.Y - startCropPos.Y));
 				g.DrawRectangle(Pens.Green, rect);
 				cropping = false;
+				// A click without a drag crops nothing.
+				if (rect.Width == 0 || rect.Height == 0) return;
 
 				// With CenterImage the bitmap sits centred in the box, so box coordinates are
 				// shifted into image coordinates. A 608-wide box showing a 400-wide image gives
