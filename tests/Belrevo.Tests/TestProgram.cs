@@ -16,7 +16,7 @@ namespace Belrevo.Tests
 	/// Runs the program's main window, once for all tests, on a thread of its own with its own
 	/// message loop, and answers the modal dialogs the program opens.
 	/// </summary>
-	public static class TestProgram
+	public static partial class TestProgram
 	{
 		private static SMI main;
 		private static SMI starting;
