@@ -331,6 +331,7 @@ namespace Belrevo.UI
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
 			this.CancelButton = this.cancelButton;
 			this.ClientSize = new System.Drawing.Size(298, 471);
+			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
 			this.ControlBox = false;
 			this.Controls.Add(this.cancelButton);
 			this.Controls.Add(this.okButton);
@@ -341,7 +342,6 @@ namespace Belrevo.UI
 			this.Controls.Add(this.originalWidthText);
 			this.Controls.Add(this.groupBox1);
 			this.Controls.Add(this.groupBox2);
-			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
 			this.Name = "CanvasSizeDlg";
 			this.ShowInTaskbar = false;
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;

@@ -195,6 +195,7 @@ namespace Belrevo.UI
 			// 
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
 			this.ClientSize = new System.Drawing.Size(162, 175);
+			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
 			this.ControlBox = false;
 			this.Controls.Add(this.zoomCustom);
 			this.Controls.Add(this.customUpDown);
@@ -208,7 +209,6 @@ namespace Belrevo.UI
 			this.Controls.Add(this.zoom150);
 			this.Controls.Add(this.zoom200);
 			this.Controls.Add(this.zoomNormal);
-			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
 			this.Name = "ZoomDlg";
 			this.ShowInTaskbar = false;
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;

@@ -130,7 +130,7 @@ namespace Belrevo.Lib.Controls
 			this.undoButton.FlatStyle = System.Windows.Forms.FlatStyle.Popup;
 			this.undoButton.Location = new System.Drawing.Point(8, 120);
 			this.undoButton.Name = "undoButton";
-			this.undoButton.Size = new System.Drawing.Size(120, 20);
+			this.undoButton.Size = new System.Drawing.Size(120, 22);
 			this.undoButton.TabIndex = 18;
 			this.undoButton.TabStop = false;
 			this.undoButton.Text = "Undo";
@@ -141,7 +141,7 @@ namespace Belrevo.Lib.Controls
 			this.rotateButton.FlatStyle = System.Windows.Forms.FlatStyle.Popup;
 			this.rotateButton.Location = new System.Drawing.Point(8, 80);
 			this.rotateButton.Name = "rotateButton";
-			this.rotateButton.Size = new System.Drawing.Size(64, 20);
+			this.rotateButton.Size = new System.Drawing.Size(64, 22);
 			this.rotateButton.TabIndex = 17;
 			this.rotateButton.TabStop = false;
 			this.rotateButton.Text = "Rotate";
@@ -170,7 +170,7 @@ namespace Belrevo.Lib.Controls
 			this.mirrorButton.FlatStyle = System.Windows.Forms.FlatStyle.Popup;
 			this.mirrorButton.Location = new System.Drawing.Point(8, 48);
 			this.mirrorButton.Name = "mirrorButton";
-			this.mirrorButton.Size = new System.Drawing.Size(120, 20);
+			this.mirrorButton.Size = new System.Drawing.Size(120, 22);
 			this.mirrorButton.TabIndex = 12;
 			this.mirrorButton.TabStop = false;
 			this.mirrorButton.Text = "Mirror";
@@ -181,7 +181,7 @@ namespace Belrevo.Lib.Controls
 			this.flipButton.FlatStyle = System.Windows.Forms.FlatStyle.Popup;
 			this.flipButton.Location = new System.Drawing.Point(8, 24);
 			this.flipButton.Name = "flipButton";
-			this.flipButton.Size = new System.Drawing.Size(120, 20);
+			this.flipButton.Size = new System.Drawing.Size(120, 22);
 			this.flipButton.TabIndex = 10;
 			this.flipButton.TabStop = false;
 			this.flipButton.Text = "Flip";

@@ -179,7 +179,7 @@ namespace Belrevo.Lib.Controls
 			this.reverseColorsButton.FlatStyle = System.Windows.Forms.FlatStyle.Popup;
 			this.reverseColorsButton.Location = new System.Drawing.Point(8, 120);
 			this.reverseColorsButton.Name = "reverseColorsButton";
-			this.reverseColorsButton.Size = new System.Drawing.Size(120, 20);
+			this.reverseColorsButton.Size = new System.Drawing.Size(120, 22);
 			this.reverseColorsButton.TabIndex = 18;
 			this.reverseColorsButton.TabStop = false;
 			this.reverseColorsButton.Text = "Reverse Colors";

@@ -94,7 +94,7 @@ namespace Belrevo.Lib.Controls
 			this.promoteToLayerButton.ImageList = this.imageList1;
 			this.promoteToLayerButton.Location = new System.Drawing.Point(8, 56);
 			this.promoteToLayerButton.Name = "promoteToLayerButton";
-			this.promoteToLayerButton.Size = new System.Drawing.Size(136, 20);
+			this.promoteToLayerButton.Size = new System.Drawing.Size(136, 22);
 			this.promoteToLayerButton.TabIndex = 23;
 			this.promoteToLayerButton.TabStop = false;
 			this.promoteToLayerButton.Text = "Hide Layer";
@@ -115,7 +115,7 @@ namespace Belrevo.Lib.Controls
 			this.button1.ImageList = this.imageList1;
 			this.button1.Location = new System.Drawing.Point(8, 80);
 			this.button1.Name = "button1";
-			this.button1.Size = new System.Drawing.Size(136, 20);
+			this.button1.Size = new System.Drawing.Size(136, 22);
 			this.button1.TabIndex = 24;
 			this.button1.TabStop = false;
 			this.button1.Text = "Merge Layer";
@@ -148,7 +148,7 @@ namespace Belrevo.Lib.Controls
 			this.mirrorButton.ImageList = this.imageList1;
 			this.mirrorButton.Location = new System.Drawing.Point(8, 136);
 			this.mirrorButton.Name = "mirrorButton";
-			this.mirrorButton.Size = new System.Drawing.Size(136, 20);
+			this.mirrorButton.Size = new System.Drawing.Size(136, 22);
 			this.mirrorButton.TabIndex = 34;
 			this.mirrorButton.TabStop = false;
 			this.mirrorButton.Text = "Mirror";
@@ -163,7 +163,7 @@ namespace Belrevo.Lib.Controls
 			this.flipButton.ImageList = this.imageList1;
 			this.flipButton.Location = new System.Drawing.Point(8, 112);
 			this.flipButton.Name = "flipButton";
-			this.flipButton.Size = new System.Drawing.Size(136, 20);
+			this.flipButton.Size = new System.Drawing.Size(136, 22);
 			this.flipButton.TabIndex = 33;
 			this.flipButton.TabStop = false;
 			this.flipButton.Text = "Flip";
@@ -178,7 +178,7 @@ namespace Belrevo.Lib.Controls
 			this.rotateButton.ImageList = this.imageList1;
 			this.rotateButton.Location = new System.Drawing.Point(8, 160);
 			this.rotateButton.Name = "rotateButton";
-			this.rotateButton.Size = new System.Drawing.Size(80, 20);
+			this.rotateButton.Size = new System.Drawing.Size(80, 22);
 			this.rotateButton.TabIndex = 36;
 			this.rotateButton.TabStop = false;
 			this.rotateButton.Text = "  Rotate";

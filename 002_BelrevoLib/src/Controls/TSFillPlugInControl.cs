@@ -56,7 +56,7 @@ namespace Belrevo.Lib.Controls
 			this.recolorButton.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
 			this.recolorButton.Location = new System.Drawing.Point(0, 0);
 			this.recolorButton.Name = "recolorButton";
-			this.recolorButton.Size = new System.Drawing.Size(104, 20);
+			this.recolorButton.Size = new System.Drawing.Size(104, 22);
 			this.recolorButton.TabIndex = 24;
 			this.recolorButton.TabStop = false;
 			this.recolorButton.Text = "Recolor";

@@ -63,7 +63,7 @@ namespace Belrevo.Lib.Controls
 			this.mirrorButton.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
 			this.mirrorButton.Location = new System.Drawing.Point(0, 24);
 			this.mirrorButton.Name = "mirrorButton";
-			this.mirrorButton.Size = new System.Drawing.Size(104, 20);
+			this.mirrorButton.Size = new System.Drawing.Size(104, 22);
 			this.mirrorButton.TabIndex = 19;
 			this.mirrorButton.TabStop = false;
 			this.mirrorButton.Text = "Mirror";
@@ -74,7 +74,7 @@ namespace Belrevo.Lib.Controls
 			this.flipButton.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
 			this.flipButton.Location = new System.Drawing.Point(0, 0);
 			this.flipButton.Name = "flipButton";
-			this.flipButton.Size = new System.Drawing.Size(104, 20);
+			this.flipButton.Size = new System.Drawing.Size(104, 22);
 			this.flipButton.TabIndex = 18;
 			this.flipButton.TabStop = false;
 			this.flipButton.Text = "Flip";
@@ -85,7 +85,7 @@ namespace Belrevo.Lib.Controls
 			this.promoteToLayerButton.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
 			this.promoteToLayerButton.Location = new System.Drawing.Point(0, 144);
 			this.promoteToLayerButton.Name = "promoteToLayerButton";
-			this.promoteToLayerButton.Size = new System.Drawing.Size(104, 20);
+			this.promoteToLayerButton.Size = new System.Drawing.Size(104, 22);
 			this.promoteToLayerButton.TabIndex = 22;
 			this.promoteToLayerButton.TabStop = false;
 			this.promoteToLayerButton.Text = "Promote to Layer";
@@ -96,7 +96,7 @@ namespace Belrevo.Lib.Controls
 			this.resizeButton.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
 			this.resizeButton.Location = new System.Drawing.Point(0, 112);
 			this.resizeButton.Name = "resizeButton";
-			this.resizeButton.Size = new System.Drawing.Size(104, 20);
+			this.resizeButton.Size = new System.Drawing.Size(104, 22);
 			this.resizeButton.TabIndex = 23;
 			this.resizeButton.TabStop = false;
 			this.resizeButton.Text = "Resize...";
@@ -107,7 +107,7 @@ namespace Belrevo.Lib.Controls
 			this.rotateButton.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
 			this.rotateButton.Location = new System.Drawing.Point(0, 48);
 			this.rotateButton.Name = "rotateButton";
-			this.rotateButton.Size = new System.Drawing.Size(104, 20);
+			this.rotateButton.Size = new System.Drawing.Size(104, 22);
 			this.rotateButton.TabIndex = 24;
 			this.rotateButton.TabStop = false;
 			this.rotateButton.Text = "Rotate...";
@@ -118,7 +118,7 @@ namespace Belrevo.Lib.Controls
 			this.coloringButton.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
 			this.coloringButton.Location = new System.Drawing.Point(0, 80);
 			this.coloringButton.Name = "coloringButton";
-			this.coloringButton.Size = new System.Drawing.Size(104, 20);
+			this.coloringButton.Size = new System.Drawing.Size(104, 22);
 			this.coloringButton.TabIndex = 25;
 			this.coloringButton.TabStop = false;
 			this.coloringButton.Text = "Coloring...";

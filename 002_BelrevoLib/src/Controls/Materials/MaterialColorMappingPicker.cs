@@ -155,6 +155,7 @@ namespace Belrevo.Lib.Controls.Materials
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
 			this.CancelButton = this.cancelButton;
 			this.ClientSize = new System.Drawing.Size(794, 566);
+			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
 			this.ControlBox = false;
 			this.Controls.Add(this.colorLinkListControl1);
 			this.Controls.Add(this.turnOffMaterialsButton);
@@ -163,7 +164,6 @@ namespace Belrevo.Lib.Controls.Materials
 			this.Controls.Add(this.okButton);
 			this.Controls.Add(this.addButton);
 			this.Controls.Add(this.label1);
-			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;
 			this.Name = "MaterialColorMappingPicker";

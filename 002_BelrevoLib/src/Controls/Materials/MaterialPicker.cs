@@ -276,6 +276,7 @@ namespace Belrevo.Lib.Controls.Materials
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
 			this.CancelButton = this.cancelButton;
 			this.ClientSize = new System.Drawing.Size(794, 568);
+			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
 			this.ControlBox = false;
 			this.Controls.Add(this.groupBox1);
 			this.Controls.Add(this.turnOffMaterialsButton);
@@ -289,7 +290,6 @@ namespace Belrevo.Lib.Controls.Materials
 			this.Controls.Add(this.label1);
 			this.Controls.Add(this.previousMaterialPanel);
 			this.Controls.Add(this.groupBox2);
-			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
 			this.Name = "MaterialPicker";
 			this.ShowInTaskbar = false;
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
