@@ -93,6 +93,21 @@ namespace Belrevo.Tests
 		}
 
 		[Fact]
+		public void FlipAndMirrorTurnTheLayer()
+		{
+			RasterLayer layer = new RasterLayer(10, 10, "Layer 1");
+			layer.AddRenderingCommand(Dot(1, 2));
+			Rectangle all = new Rectangle(0, 0, 10, 10);
+
+			layer.AddRenderingCommand(new FlipMirrorRasterRenderingCommand(new Region(all), new Region(all), Belrevo.Lib.DataObjects.ModifyActionType.MIRROR));
+			Assert.Equal(255, layer.Canvas.GetPixel(8, 2).A);
+			Assert.Equal(0, layer.Canvas.GetPixel(1, 2).A);
+
+			layer.AddRenderingCommand(new FlipMirrorRasterRenderingCommand(new Region(all), new Region(all), Belrevo.Lib.DataObjects.ModifyActionType.FLIP));
+			Assert.Equal(255, layer.Canvas.GetPixel(8, 7).A);
+		}
+
+		[Fact]
 		public void LayerListKeepsOneBasedOrders()
 		{
 			LayerCollection layers = new LayerCollection();

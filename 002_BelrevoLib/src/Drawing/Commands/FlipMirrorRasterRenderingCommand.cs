@@ -87,6 +87,10 @@ namespace Belrevo.Lib.Drawing.Commands {
 				// Reads from the copy taken before the clear; the buffer itself no longer holds
 				// region1's pixels.
 				bg.DrawImage(oldBitmap, 0, 0, srcRect, GraphicsUnit.Pixel);
+				// libgdiplus does not turn a bitmap that a Graphics has drawn on, so a copy of it is
+				// turned instead.
+				Bitmap drawnBitmap = newBitmap;
+				newBitmap = (Bitmap)drawnBitmap.Clone();
 
 				// Need to do flip/mirror
 				// Flip tutorial: http://www.codeproject.com/KB/GDI-plus/CsTranRotFlip2.aspx
@@ -113,6 +117,7 @@ namespace Belrevo.Lib.Drawing.Commands {
 				newBitmap.Dispose();
 				g.Dispose();
 				bg.Dispose();
+				drawnBitmap.Dispose();
 			} else {
 				// Integer halves: a 101 pixel wide picture turns around x = 50, not 50.5.
 				int halfWidth = buffer.Width / 2;
