@@ -137,11 +137,11 @@ namespace Belrevo.Lib.DataObjects
 		}
 
 		/// <summary>
-		/// The size as the status bar shows it, in the document's unit.
+		/// The size as the status bar shows it, in the document's unit, e.g. "640 x 480 pixels".
 		/// </summary>
 		public string SizeString
 		{
-			get { return "Size: " + MetricConverter.GetSizeString(width, measurementUnit) + " x " + MetricConverter.GetSizeString(height, measurementUnit); }
+			get { return MetricConverter.ConvertValue(width, ProjectMeasurementUnitType.PIXELS, measurementUnit).ToString("#0.####") + " x " + MetricConverter.GetSizeString(height, measurementUnit); }
 		}
 
 		public string SaveFileName
