@@ -139,5 +139,29 @@ namespace Belrevo.Tests
 				TestProgram.Click(smi, "closeAllMenuItem");
 			});
 		}
+
+		[Fact]
+		public void FlipAndMirrorTheWholeLayer()
+		{
+			TestProgram.Run(smi =>
+			{
+				MasterViewControl view = TestProgram.NewStencil(smi, 40, 40);
+				AbstractLayer layer = view.CurrentLayer;
+				TestProgram.Block(layer, Color.Red, new Rectangle(0, 0, 19, 19));
+				LayerInfoControl panel = Load(layer);
+
+				Press(panel, "flipButton_Click");
+				Assert.Equal(Red, TestProgram.At(layer, 10, 30));
+				Assert.Equal(0, layer.Canvas.GetPixel(10, 10).A);
+				Press(panel, "mirrorButton_Click");
+				Assert.Equal(Red, TestProgram.At(layer, 30, 30));
+				Assert.Equal(0, layer.Canvas.GetPixel(10, 30).A);
+
+				TestProgram.Click(smi, "undoMenuItem");
+				TestProgram.Click(smi, "undoMenuItem");
+				Assert.Equal(Red, TestProgram.At(layer, 10, 10));
+				TestProgram.Click(smi, "closeAllMenuItem");
+			});
+		}
 	}
 }

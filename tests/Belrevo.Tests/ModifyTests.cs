@@ -231,5 +231,29 @@ namespace Belrevo.Tests
 				Close(smi);
 			});
 		}
+
+		[Fact]
+		public void FlipAndMirrorTheSelection()
+		{
+			TestProgram.Run(smi =>
+			{
+				MasterViewControl view = SelectedBlock(smi);
+				AbstractLayer layer = view.CurrentLayer;
+
+				Press("flipButton_Click");
+				Assert.Equal(Red, TestProgram.At(layer, 10, 30));
+				Assert.Equal(0, layer.Canvas.GetPixel(10, 10).A);
+				Assert.Equal(1, view.Document.History.Count);
+				TestProgram.Click(smi, "undoMenuItem");
+				Assert.Equal(Red, TestProgram.At(layer, 10, 10));
+
+				Press("mirrorButton_Click");
+				Assert.Equal(Red, TestProgram.At(layer, 30, 10));
+				Assert.Equal(0, layer.Canvas.GetPixel(10, 10).A);
+				TestProgram.Click(smi, "undoMenuItem");
+				Assert.Equal(Red, TestProgram.At(layer, 10, 10));
+				Close(smi);
+			});
+		}
 	}
 }
