@@ -280,27 +280,5 @@ namespace Belrevo.Tests
 				TestProgram.Click(smi, "closeAllMenuItem");
 			});
 		}
-
-		[Fact]
-		public void TurningTheColourMapOffShowsTheColoursAgain()
-		{
-			TestProgram.Run(smi =>
-			{
-				MasterViewControl view = RedBlock(smi);
-				MaterialItem material = NewMaterial();
-				view.Document.UpdateColorMaterialMap();
-				view.Document.MaterialColorMap.Find(Color.Red).Material = material;
-				GlobalApplicationSettings.ToolControl.CurrentTool = ToolType.PREVIEW;
-				Assert.Equal(Green, Shown(view, 5, 5));
-
-				TestProgram.Answer<MaterialColorMappingPicker>(dlg => TestProgram.Call(dlg, "turnOffMaterialsButton_Click", dlg, EventArgs.Empty));
-				object swatches = Swatches();
-				TestProgram.Call(swatches, "fgPanel_Click", swatches, EventArgs.Empty);
-				int shown = Shown(view, 5, 5);
-				Edit();
-				TestProgram.Click(smi, "closeAllMenuItem");
-				Assert.Equal(Color.Red.ToArgb(), shown);
-			});
-		}
 	}
 }

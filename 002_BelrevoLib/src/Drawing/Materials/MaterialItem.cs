@@ -170,13 +170,17 @@ namespace Belrevo.Lib.Drawing.Materials
 
 		/// <summary>
 		/// Draws an image into a new 32bpp ARGB bitmap of the given size, at the pixel size
-		/// whatever the image's resolution.
+		/// whatever the image's resolution. The edges are scaled from the image's own edge pixels,
+		/// not blended with the transparency around it.
 		/// </summary>
 		private static Bitmap ToArgb(Image source, int width, int height)
 		{
 			Bitmap b = new Bitmap(width, height, PixelFormat.Format32bppArgb);
 			Graphics g = Graphics.FromImage(b);
-			g.DrawImage(source, 0, 0, width, height);
+			ImageAttributes edges = new ImageAttributes();
+			edges.SetWrapMode(System.Drawing.Drawing2D.WrapMode.TileFlipXY);
+			g.DrawImage(source, new Rectangle(0, 0, width, height), 0, 0, source.Width, source.Height, GraphicsUnit.Pixel, edges);
+			edges.Dispose();
 			g.Dispose();
 			return b;
 		}
