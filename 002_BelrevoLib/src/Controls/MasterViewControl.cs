@@ -1108,11 +1108,11 @@ namespace Belrevo.Lib.Controls
 			if(e.KeyCode == Keys.A && e.Control) 
 				SelectAll();
 
-			if(e.KeyCode == Keys.Escape && mouseInMove) 
+			if(e.KeyCode == Keys.Escape && mouseInPasteMove) 
 			{
 				pendingPasteImg.Dispose();
 				pendingPasteImg = null;
-				mouseInMove = false;
+				mouseInPasteMove = false;
 				Refresh();
 			}
 			if(e.KeyCode == Keys.Escape && currentTool == ToolType.DROPPER)
@@ -1135,8 +1135,8 @@ namespace Belrevo.Lib.Controls
 
 			if(stage == 0)	// Left click
 			{
-				// Only X is range-checked. Y must already be inside the canvas or GetPixel throws.
-				if(p.X >= doc.Width || p.X < 0) return;
+				// A point outside the canvas would make GetPixel throw.
+				if(p.X >= doc.Width || p.X < 0 || p.Y >= doc.Height || p.Y < 0) return;
 				Color color = currentLayer.Canvas.GetPixel(p.X, p.Y);
 				if(color.A == 0) return;
 				GlobalApplicationSettings.ColorWheelControl.SetColor(color);
@@ -1145,7 +1145,7 @@ namespace Belrevo.Lib.Controls
 			}
 			else if(stage == 1)	// move with left mouse button over control
 			{
-				if(p.X >= doc.Width || p.X < 0) return;
+				if(p.X >= doc.Width || p.X < 0 || p.Y >= doc.Height || p.Y < 0) return;
 				if(currentLayer == null) return;
 				Color color = currentLayer.Canvas.GetPixel(p.X, p.Y);
 				GlobalApplicationSettings.ColorWheelControl.TestColor(color);
