@@ -108,6 +108,30 @@ namespace Belrevo.Tests
 		}
 
 		[Fact]
+		public void ErasingRoundHeadsThenDeletingClearsBoth()
+		{
+			RasterLayer layer = new RasterLayer(40, 40, "Layer 1");
+			GraphicsPath all = new GraphicsPath();
+			all.AddRectangle(new Rectangle(0, 0, 40, 40));
+			layer.AddRenderingCommand(new PathRenderingCommand(all, 1, new BelrevoBrush(Color.Red), true, false, null));
+
+			Region heads = new Region();
+			heads.MakeEmpty();
+			for (int i = 0; i < 5; i++)
+			{
+				GraphicsPath head = new GraphicsPath();
+				head.AddEllipse(2 + i * 2, 2, 8, 8);
+				heads.Union(head);
+			}
+			layer.AddRenderingCommand(new DeleteRegionRenderingCommand(heads));
+			layer.AddRenderingCommand(new DeleteRegionRenderingCommand(new Region(new Rectangle(20, 20, 10, 10))));
+
+			Assert.Equal(0, layer.Canvas.GetPixel(6, 6).A);
+			Assert.Equal(0, layer.Canvas.GetPixel(25, 25).A);
+			Assert.Equal(255, layer.Canvas.GetPixel(35, 35).A);
+		}
+
+		[Fact]
 		public void LayerListKeepsOneBasedOrders()
 		{
 			LayerCollection layers = new LayerCollection();

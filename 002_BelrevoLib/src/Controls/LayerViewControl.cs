@@ -202,6 +202,7 @@ namespace Belrevo.Lib.Controls
 			GlobalApplicationSettings.CurrentView.CurrentLayer = layer;
 			GlobalApplicationSettings.LayerInfo.LoadData(layer);
 			GlobalApplicationSettings.ToolSettings.CurrentTool = GlobalApplicationSettings.ToolControl.CurrentTool;
+			GlobalApplicationSettings.ToolSettings.RefreshVectorModifyTool();
 		}
 
 		/// <summary>

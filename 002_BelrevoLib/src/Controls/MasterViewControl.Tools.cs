@@ -44,6 +44,8 @@ namespace Belrevo.Lib.Controls
 			outlinePen = new Pen(Color.Black, 6);
 
 			sizeGrabbers = new Rectangle[8];
+			// The first paint composes the layers, whenever a document is set.
+			rebuildBuffer = true;
 
 			BuildGridBrush();
 

@@ -1861,7 +1861,7 @@ namespace Belrevo.Lib.Controls
 					doc.History.Add(cmdB);
 				}
 
-				Clipboard.SetDataObject(b);
+				Clipboard.SetDataObject(new DataObject(b));
 			}
 			else if ( currentLayer is VectorLayer )
 			{
@@ -1874,7 +1874,7 @@ namespace Belrevo.Lib.Controls
 				// neutral order.
 				VectorLayer layer = new VectorLayer((VectorLayer)currentLayer);
 				layer.Order = 0;
-				Clipboard.SetDataObject( layer );
+				Clipboard.SetDataObject( new DataObject(layer) );
 
 				doc.History.Add(new DeleteLayerDocCmd(currentLayer));
 
@@ -1901,7 +1901,7 @@ namespace Belrevo.Lib.Controls
 				else
 					image = ((RasterLayer)currentLayer).CopyData(selectRegion);
 				
-				Clipboard.SetDataObject(image);
+				Clipboard.SetDataObject(new DataObject(image));
 			}
 			else if ( currentLayer is VectorLayer ) 
 			{
@@ -1912,7 +1912,7 @@ namespace Belrevo.Lib.Controls
 
 				VectorLayer layer = new VectorLayer((VectorLayer)currentLayer);
 				pendingPasteVectorLayer = layer;
-				Clipboard.SetDataObject( layer );
+				Clipboard.SetDataObject( new DataObject(layer) );
 				GlobalApplicationSettings.LayerControl.RefreshList();
 			}
 			

@@ -184,8 +184,11 @@ namespace Belrevo.Lib.Controls
 
 		public void UpdateToolSettings()
 		{
-			HeadType = GlobalApplicationSettings.EraserHeadType;
-			ToolSize = GlobalApplicationSettings.EraserHeadSize;
+			// Both are read first: setting either control stores both controls' values again.
+			int headType = GlobalApplicationSettings.EraserHeadType;
+			int headSize = GlobalApplicationSettings.EraserHeadSize;
+			HeadType = headType;
+			ToolSize = headSize;
 		}
 	}
 }

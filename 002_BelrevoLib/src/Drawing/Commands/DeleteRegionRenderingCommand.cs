@@ -40,9 +40,13 @@ namespace Belrevo.Lib.Drawing.Commands
             base.Render(g);
             // SourceCopy writes the transparent colour over the pixels; under SourceOver a
             // transparent fill would leave them unchanged. The mode is reset so later drawing
-            // blends again.
+            // blends again. A brush of its own each time: under Mono the shared
+            // Brushes.Transparent stops filling on a Graphics once it has filled a region made of
+            // curves.
             g.CompositingMode = CompositingMode.SourceCopy;
-            g.FillRegion(Brushes.Transparent, deleteRegion);
+            SolidBrush transparent = new SolidBrush(Color.Transparent);
+            g.FillRegion(transparent, deleteRegion);
+            transparent.Dispose();
             g.CompositingMode = CompositingMode.SourceOver;
         }
     }
