@@ -53,14 +53,20 @@ namespace Belrevo.Tests
 		/// </summary>
 		public static object Call(object target, string method, params object[] args)
 		{
-			MethodInfo m = target.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+			Type type = target.GetType();
+			while (type.GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly) == null)
+				type = type.BaseType;
+			MethodInfo m = type.GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
 			try { return m.Invoke(target, args); }
 			catch (TargetInvocationException e) { throw e.InnerException; }
 		}
 
 		public static object Field(object target, string field)
 		{
-			return target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
+			Type type = target.GetType();
+			while (type.GetField(field, BindingFlags.NonPublic | BindingFlags.Instance) == null)
+				type = type.BaseType;
+			return type.GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
 		}
 
 		/// <summary>

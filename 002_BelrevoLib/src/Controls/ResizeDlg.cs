@@ -6,10 +6,10 @@ using Belrevo.Lib.DataObjects;
 using Belrevo.Lib.Drawing;
 using Belrevo.Lib.Utilities;
 
-namespace Belrevo.UI
+namespace Belrevo.Lib.Controls
 {
 	/// <summary>
-	/// Dialog to specify the size the stencil or a layer is scaled to.
+	/// Dialog to specify the size the stencil, a layer or a selection is scaled to.
 	/// </summary>
 	public class ResizeDlg : System.Windows.Forms.Form
 	{
@@ -382,12 +382,16 @@ namespace Belrevo.UI
 				this.width.Focus();
 				this.width.Undo();
 			}
-			else if ( this.mainHWRatioCheckBox.Checked )
+			else
 			{
-				// Height follows the original aspect. For example, with an 800x600 original the
-				// ratio is 1.333, so a width of 400 gives a height of 300.
-				double ratio = (double) this.origWidth / this.origHeight;
-				this.Height = (int) Math.Round( this.Width / ratio );
+				if ( this.mainHWRatioCheckBox.Checked )
+				{
+					// Height follows the original aspect. For example, with an 800x600 original
+					// the ratio is 1.333, so a width of 400 gives a height of 300.
+					double ratio = (double) this.origWidth / this.origHeight;
+					this.Height = (int) Math.Round( this.Width / ratio );
+				}
+				OnNewSize();
 			}
 		}
 
@@ -405,13 +409,24 @@ namespace Belrevo.UI
 				this.height.Focus();
 				this.height.Undo();
 			}
-			else if ( this.mainHWRatioCheckBox.Checked )
+			else
 			{
-				// For example, with an 800x600 original the ratio is 0.75, so a height of 300
-				// gives a width of 400.
-				double ratio = (double) this.origHeight / this.origWidth;
-				this.Width = (int) Math.Round( this.Height / ratio );
+				if ( this.mainHWRatioCheckBox.Checked )
+				{
+					// For example, with an 800x600 original the ratio is 0.75, so a height of 300
+					// gives a width of 400.
+					double ratio = (double) this.origHeight / this.origWidth;
+					this.Width = (int) Math.Round( this.Height / ratio );
+				}
+				OnNewSize();
 			}
+		}
+
+		/// <summary>
+		/// Called when a new size has passed the checks.
+		/// </summary>
+		protected virtual void OnNewSize()
+		{
 		}
 
 		private void unitOfMeasurement_SelectedIndexChanged(object sender, EventArgs e)
