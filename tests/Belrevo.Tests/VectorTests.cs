@@ -215,6 +215,33 @@ namespace Belrevo.Tests
 		}
 
 		[Fact]
+		public void CutCopyAndPasteTheShapeLayer()
+		{
+			Run(smi =>
+			{
+				VectorLayer shape = Square(smi, out MasterViewControl view);
+				ProjectDocument doc = view.Document;
+
+				Click(smi, "copyMenuItem");
+				Click(smi, "pasteAsNewLayerMenuItem");
+				Assert.Equal(3, doc.Layers.Count);
+				Assert.NotSame(shape, doc.Layers[2]);
+				Assert.Equal(Corners, ((VectorLayer)doc.Layers[2]).Markers);
+				Undo(smi);
+
+				Click(smi, "cutMenuItem");
+				Assert.Single(doc.Layers);
+				Click(smi, "pasteAsSelectionMenuItem");
+				Assert.Equal(2, doc.Layers.Count);
+				Assert.Equal(Corners, ((VectorLayer)doc.Layers[1]).Markers);
+				Undo(smi);
+				Undo(smi);
+				Assert.Same(shape, doc.Layers[1]);
+				CloseAll(smi);
+			});
+		}
+
+		[Fact]
 		public void DeleteRemovesTheShapeLayerOnceConfirmed()
 		{
 			Run(smi =>
