@@ -1874,7 +1874,9 @@ namespace Belrevo.Lib.Controls
 				// neutral order.
 				VectorLayer layer = new VectorLayer((VectorLayer)currentLayer);
 				layer.Order = 0;
-				Clipboard.SetDataObject( new DataObject(layer) );
+				// The clipboard marks a vector layer by its format and carries only its name, which
+				// Mono can keep; PasteAs pastes pendingPasteVectorLayer.
+				Clipboard.SetDataObject( new DataObject(typeof(VectorLayer).FullName, layer.Name) );
 
 				doc.History.Add(new DeleteLayerDocCmd(currentLayer));
 
@@ -1912,7 +1914,7 @@ namespace Belrevo.Lib.Controls
 
 				VectorLayer layer = new VectorLayer((VectorLayer)currentLayer);
 				pendingPasteVectorLayer = layer;
-				Clipboard.SetDataObject( new DataObject(layer) );
+				Clipboard.SetDataObject( new DataObject(typeof(VectorLayer).FullName, layer.Name) );
 				GlobalApplicationSettings.LayerControl.RefreshList();
 			}
 			
