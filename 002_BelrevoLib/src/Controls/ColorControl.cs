@@ -264,33 +264,42 @@ namespace Belrevo.Lib.Controls
 		}
 
 		/// <summary>
-		/// Paints every pixel of the circle with the hue of its angle (counter-clockwise from the
-		/// right) and the saturation of its distance from the centre, at full brightness.
+		/// A wheel filling the smaller side of width and height.
 		/// </summary>
 		private Bitmap CreateWheel(int width, int height)
 		{
 			Bitmap bitmap = new Bitmap(width, height, PixelFormat.Format32bppArgb);
 			double radius = Math.Min(width, height) / 2.0;
-			for(int y = 0; y < height; y++)
+			PaintWheel(bitmap, new PointF((float)(radius - 0.5), (float)(radius - 0.5)), radius, Color.Transparent);
+			return bitmap;
+		}
+
+		/// <summary>
+		/// Paints every pixel of the circle of the radius around centre with the hue of its angle
+		/// (counter-clockwise from the right) and the saturation of its distance from the centre,
+		/// at full brightness; the pixels outside the circle take the outside colour.
+		/// </summary>
+		internal static void PaintWheel(Bitmap bitmap, PointF centre, double radius, Color outside)
+		{
+			for(int y = 0; y < bitmap.Height; y++)
 			{
-				for(int x = 0; x < width; x++)
+				for(int x = 0; x < bitmap.Width; x++)
 				{
-					double dx = x + 0.5 - radius;
-					double dy = radius - (y + 0.5);
+					double dx = x - centre.X;
+					double dy = centre.Y - y;
 					double dist = Math.Sqrt(dx * dx + dy * dy);
 					if(dist > radius)
-						bitmap.SetPixel(x, y, Color.Transparent);
+						bitmap.SetPixel(x, y, outside);
 					else
 						bitmap.SetPixel(x, y, ColorHandler.HSVtoColor(HueOf(dx, dy), (int)(dist / radius * 255), 255));
 				}
 			}
-			return bitmap;
 		}
 
 		/// <summary>
 		/// The hue (0..255) of the angle of (dx, dy), y pointing up.
 		/// </summary>
-		private int HueOf(double dx, double dy)
+		private static int HueOf(double dx, double dy)
 		{
 			double degrees = Math.Atan2(dy, dx) * 180 / Math.PI;
 			if(degrees < 0)

@@ -23,43 +23,15 @@ namespace Belrevo.Lib.Controls
 				// CreateGradient sets the centre, puts colorPoint there and clears the corners to
 				// the control colour.
 				colorWheel = CreateGradient();
-				PaintHues(colorWheel);
+				// Mono's GDI+ ignores a path gradient's surround colours and leaves the disc
+				// white, so the disc is painted with the colours the gradient describes.
+				ColorControl.PaintWheel(colorWheel, centerPoint, WheelRadius, SystemColors.Control);
 				panel1.BackgroundImage = colorWheel;
 				brightnessPoint = new Point(panel2.Width / 2, panel2.Height - 1);
 			}
 			ResetColors();
 			this.panel1.Invalidate();
 			this.panel2.Invalidate();
-		}
-
-		/// <summary>
-		/// Colours the wheel's disc pixel by pixel with the colours CreateGradient's path gradient
-		/// describes: the hue follows the angle as in GetColors and GetPoints, and the saturation
-		/// grows from white at the centre to the full hue at the rim. Mono's GDI+ ignores a path
-		/// gradient's surround colours and leaves the disc white. Outside the disc the control
-		/// colour is kept, also where a panel wider than high has the ellipse reach further.
-		/// </summary>
-		private void PaintHues(Bitmap wheel)
-		{
-			int radius = WheelRadius;
-			for (int y = 0; y < wheel.Height; y++)
-			{
-				for (int x = 0; x < wheel.Width; x++)
-				{
-					int dx = x - centerPoint.X;
-					int dy = centerPoint.Y - y;
-					double distance = Math.Sqrt(dx * dx + dy * dy);
-					if (distance > radius)
-					{
-						wheel.SetPixel(x, y, SystemColors.Control);
-						continue;
-					}
-					double degrees = Math.Atan2(dy, dx) * DEGREES_PER_RADIAN;
-					if (degrees < 0)
-						degrees += 360;
-					wheel.SetPixel(x, y, ColorHandler.HSVtoColor((int)(degrees * 255 / 360), (int)(distance * 255 / radius), 255));
-				}
-			}
 		}
 
 		/// <summary>

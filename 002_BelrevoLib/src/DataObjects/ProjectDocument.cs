@@ -253,15 +253,8 @@ namespace Belrevo.Lib.DataObjects
 		public Bitmap BuildMergedImage(MaterialItem bgMaterial)
 		{
 			Bitmap merged = NewBackground(bgMaterial);
-			Graphics g = Graphics.FromImage(merged);
 			for(int i = 0; i < layers.Count; i++)
-			{
-				if(!layers[i].Visible) continue;
-				Bitmap mapped = MapColors(layers[i].Canvas);
-				g.DrawImage(mapped, 0, 0, width, height);
-				mapped.Dispose();
-			}
-			g.Dispose();
+				if(layers[i].Visible) DrawMapped(merged, layers[i]);
 			return merged;
 		}
 
@@ -306,11 +299,7 @@ namespace Belrevo.Lib.DataObjects
 			{
 				if(!layers[i].Visible) continue;
 				Bitmap image = NewBackground(printBgMaterial ? GlobalApplicationSettings.BgPreviewMat : null);
-				Bitmap mapped = MapColors(layers[i].Canvas);
-				Graphics g = Graphics.FromImage(image);
-				g.DrawImage(mapped, 0, 0, width, height);
-				g.Dispose();
-				mapped.Dispose();
+				DrawMapped(image, layers[i]);
 				images.Add(image);
 			}
 			return (Bitmap[])images.ToArray(typeof(Bitmap));
@@ -369,6 +358,18 @@ namespace Belrevo.Lib.DataObjects
 			}
 			g.Dispose();
 			return b;
+		}
+
+		/// <summary>
+		/// Draws the layer onto the image in the materials the colour map gives its colours.
+		/// </summary>
+		private void DrawMapped(Bitmap image, AbstractLayer layer)
+		{
+			Bitmap mapped = MapColors(layer.Canvas);
+			Graphics g = Graphics.FromImage(image);
+			g.DrawImage(mapped, 0, 0, width, height);
+			g.Dispose();
+			mapped.Dispose();
 		}
 
 		/// <summary>
