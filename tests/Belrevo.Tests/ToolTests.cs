@@ -301,6 +301,18 @@ namespace Belrevo.Tests
 				Undo(smi);
 				Assert.Equal(0, A(layer, 20, 20));
 
+				// Inside a selection the fill stops at its edge; a click outside it does nothing.
+				SelectRect(view, 0, 0, 20, 39);
+				Use(ToolType.FILL);
+				DragOn(view, new Point(15, 20));
+				Assert.Equal(new[] { Blue, 0 }, new[] { At(layer, 15, 20), A(layer, 25, 20) });
+				DragOn(view, new Point(25, 20));
+				Assert.Equal(0, A(layer, 25, 20));
+				Assert.Equal(1, view.Document.History.Count);
+				Undo(smi);
+				Assert.Equal(0, A(layer, 15, 20));
+				Click(smi, "deselectMenuItem");
+
 				Colour(Color.Lime);
 				Press(Field(GlobalApplicationSettings.ToolSettings, "tsFillPlugInControl1"), "recolorButton_Click");
 				Assert.Equal(Color.Lime.ToArgb(), At(layer, 10, 20));

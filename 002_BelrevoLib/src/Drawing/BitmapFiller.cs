@@ -45,9 +45,9 @@ namespace Belrevo.Lib.Drawing
                 Bitmap b = new Bitmap(boundingRect.Width, boundingRect.Height);
                 Graphics g = Graphics.FromImage(b);
 
-                // With the default infinite clip, Xor with the region leaves everything outside
-                // the region as the clip area.
-                g.SetClip(boundingRegion, CombineMode.Xor);
+                // Excluding the region from the default infinite clip leaves everything outside
+                // the region as the clip area (libgdiplus cannot Xor a path into that clip).
+                g.SetClip(boundingRegion, CombineMode.Exclude);
                 // Color's == also compares known-colour identity, so a white built with
                 // Color.FromArgb is not equal to Color.White and gets a white background.
                 if (c == Color.White) g.Clear(Color.Black);
@@ -98,7 +98,7 @@ namespace Belrevo.Lib.Drawing
 
                 // Same outside-region preparation as the colour overload, always white whatever
                 // the material's pixels are.
-                g.SetClip(boundingRegion, CombineMode.Xor);
+                g.SetClip(boundingRegion, CombineMode.Exclude);
                 g.Clear(Color.White);
                 g.ResetClip();
 
