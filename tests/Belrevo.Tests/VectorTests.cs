@@ -237,6 +237,13 @@ namespace Belrevo.Tests
 				Undo(smi);
 				Undo(smi);
 				Assert.Same(shape, doc.Layers[1]);
+
+				// Another stencil pastes the same layer.
+				ProjectDocument other = NewStencil(smi, 60, 60).Document;
+				Click(smi, "pasteAsSelectionMenuItem");
+				Assert.Equal(Corners, ((VectorLayer)other.Layers[1]).Markers);
+				Undo(smi);
+				Assert.Single(other.Layers);
 				CloseAll(smi);
 			});
 		}

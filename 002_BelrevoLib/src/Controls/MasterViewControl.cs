@@ -67,11 +67,11 @@ namespace Belrevo.Lib.Controls
 		private ProjectDocument doc;
 		private AbstractLayer   currentLayer;
 		/// <summary>
-		/// Copy of the last vector layer that was cut or copied. PasteAs clones this object rather
-		/// than the clipboard payload, so it has to be non-null whenever the clipboard holds a
-		/// VectorLayer.
+		/// Copy of the last vector layer that was cut or copied in any stencil. PasteAs clones this
+		/// object rather than the clipboard payload, so it has to be non-null whenever the
+		/// clipboard holds a VectorLayer.
 		/// </summary>
-		private VectorLayer     pendingPasteVectorLayer;
+		private static VectorLayer pendingPasteVectorLayer;
 
 		/// <summary>
 		/// Layer split used by MoveTheCheese and DrawSandwich. Bottom and top images are drawn
