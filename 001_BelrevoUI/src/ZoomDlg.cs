@@ -27,8 +27,8 @@ namespace Belrevo.UI
 		private System.ComponentModel.Container components = null;
 
 		/// <summary>
-		/// zoomRatio is a scale factor where 1.0 means 100%. It must lie between 0.10 and 12.00, or
-		/// setting the spinner value throws.
+		/// zoomRatio is a scale factor where 1.0 means 100%. Outside the spinner's 10 to 1200 the
+		/// spinner starts at its nearer end.
 		/// </summary>
 		public ZoomDlg(double zoomRatio)
 		{
@@ -37,7 +37,7 @@ namespace Belrevo.UI
 			this.zoomRatio = zoomRatio;
 			// This truncates, then fires ValueChanged, which overwrites zoomRatio: 1.255 becomes
 			// 125, then 1.25. Exactly 1.0 matches the spinner default, so no event fires.
-			customUpDown.Value = (int)(zoomRatio*100);
+			customUpDown.Value = Math.Max(customUpDown.Minimum, Math.Min(customUpDown.Maximum, (int)(zoomRatio*100)));
 		}
 
 		protected override void Dispose( bool disposing )

@@ -196,6 +196,11 @@ namespace Belrevo.Tests
 				TestProgram.Click(smi, "zoomOutMenuItem");
 				Assert.Equal(0.5, view.ZoomRatio);
 				Assert.Equal(name + " (50%)", view.Parent.Text);
+				for (int i = 0; i < 3; i++) TestProgram.Click(smi, "zoomOutMenuItem");
+				Assert.Equal(name + " (6%)", view.Parent.Text);
+				TestProgram.Answer<ZoomDlg>(dlg => dlg.DialogResult = DialogResult.Cancel);
+				TestProgram.Click(smi, "zoomMenuItem");
+				Assert.Equal(0.0625, view.ZoomRatio);
 				TestProgram.Click(smi, "normalZoomMenuItem");
 				Assert.Equal(name + " (100%)", view.Parent.Text);
 
