@@ -1662,8 +1662,12 @@ namespace Belrevo.UI
 
 		private void menuItem5_Click(object sender, System.EventArgs e)
 		{
-			// The manual is expected next to the executable.
-			System.Diagnostics.Process.Start(Application.StartupPath + "\\User_guide.pdf");
+			// The manual is expected next to the executable. Mono opens no document by itself, so
+			// on Unix the desktop's xdg-open gets the path with the platform's separator.
+			if(Environment.OSVersion.Platform == PlatformID.Unix)
+				System.Diagnostics.Process.Start("xdg-open", "\"" + Path.Combine(Application.StartupPath, "User_guide.pdf") + "\"");
+			else
+				System.Diagnostics.Process.Start(Application.StartupPath + "\\User_guide.pdf");
 		}
 	}
 }
