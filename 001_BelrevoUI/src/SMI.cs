@@ -1664,10 +1664,11 @@ namespace Belrevo.UI
 		{
 			// The manual is expected next to the executable. Mono opens no document by itself, so
 			// on Unix the desktop's xdg-open gets the path with the platform's separator.
+			string manual = Path.Combine(Application.StartupPath, "User_guide.pdf");
 			if(Environment.OSVersion.Platform == PlatformID.Unix)
-				System.Diagnostics.Process.Start("xdg-open", "\"" + Path.Combine(Application.StartupPath, "User_guide.pdf") + "\"");
+				System.Diagnostics.Process.Start("xdg-open", "\"" + manual + "\"");
 			else
-				System.Diagnostics.Process.Start(Application.StartupPath + "\\User_guide.pdf");
+				System.Diagnostics.Process.Start(manual);
 		}
 	}
 }
