@@ -75,7 +75,7 @@ namespace Belrevo.Lib.Utilities {
 									break;
 								}
 							}
-							
+							m.Position = 0;
 							string chopped = entry.Name.Remove(0, "vector_".Length);
 							if(!htVectorImages.ContainsKey(chopped))
 								htVectorImages.Add(chopped, (System.Drawing.Bitmap)System.Drawing.Bitmap.FromStream(m,true,true));
@@ -97,6 +97,7 @@ namespace Belrevo.Lib.Utilities {
 								break;
 							}
 						}
+						m.Position = 0;
 						htImages.Add(entry.Name, (System.Drawing.Bitmap)System.Drawing.Bitmap.FromStream(m,true,true));
 						m.Close();
 					}
