@@ -31,8 +31,9 @@ namespace Belrevo.Lib.Utilities {
 			Hashtable htVectorImages = new Hashtable();
 
 			//get all the data from the file
+			ZipInputStream s = null;
 			try {
-				ZipInputStream s = new ZipInputStream(File.OpenRead(filename));
+				s = new ZipInputStream(File.OpenRead(filename));
 				ZipEntry entry;
 				int size = 2048;
 				byte[] data = new byte[2048];
@@ -107,6 +108,9 @@ namespace Belrevo.Lib.Utilities {
 			catch(Exception e) {
 				throw new Exception(e.ToString());
 			}
+			finally {
+				if(s != null) s.Close();
+			}
 
 
 			//pass on all the stuff
@@ -121,11 +125,12 @@ namespace Belrevo.Lib.Utilities {
 			//get the xml string to write
 			string xml = doc.ToXmlString();
 
+			ZipOutputStream s = null;
 			try {
 				if(File.Exists(doc.SaveFileName))
 					File.Delete(doc.SaveFileName);
 
-				ZipOutputStream s = new ZipOutputStream(File.Create(doc.SaveFileName));
+				s = new ZipOutputStream(File.Create(doc.SaveFileName));
 				// Level 0 stores the entries without compressing them.
 				s.SetLevel(0);
 
@@ -186,6 +191,9 @@ namespace Belrevo.Lib.Utilities {
 			catch(Exception e) {
 				LastError = e.ToString();
 				return -1;
+			}
+			finally {
+				if(s != null) s.Close();
 			}
 			return 0;
 		}
