@@ -23,10 +23,10 @@ namespace Belrevo.Tests
 
 			Bitmap tile = new Bitmap(4, 4);
 			tile.SetPixel(1, 1, Color.Blue);
-			MaterialItem material = new MaterialItem("brick", tile, false, false);
+			MaterialItem material = new MaterialItem("brick & mortar", tile, false, false);
 			PointF[] pts = { new PointF(5, 5), new PointF(20, 5), new PointF(20, 15) };
 			byte[] types = { (byte)PathPointType.Start, (byte)PathPointType.Line, (byte)(PathPointType.Line | PathPointType.CloseSubpath) };
-			doc.Layers.Add(new VectorLayer(40, 30, "Shape", 0, false, pts, types, material, 2, true));
+			doc.Layers.Add(new VectorLayer(40, 30, "Shape <1> & more", 0, false, pts, types, material, 2, true));
 
 			doc.SaveFileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".cyt");
 			Assert.Equal(0, OpenSaveUtility.SavePDO(doc));
@@ -39,12 +39,12 @@ namespace Belrevo.Tests
 			Assert.Equal("Layer 1", back.Layers[0].Name);
 			Assert.Equal(Color.Red.ToArgb(), back.Layers[0].Canvas.GetPixel(3, 4).ToArgb());
 			VectorLayer shape = (VectorLayer)back.Layers[1];
-			Assert.Equal("Shape", shape.Name);
+			Assert.Equal("Shape <1> & more", shape.Name);
 			Assert.Equal(2, shape.Order);
 			Assert.False(shape.Visible);
 			Assert.Equal(pts, shape.Markers);
 			Assert.Equal(types, shape.Types);
-			Assert.Equal("brick", shape.Brush.Material.Name);
+			Assert.Equal("brick & mortar", shape.Brush.Material.Name);
 			Assert.Equal(Color.Blue.ToArgb(), ((Bitmap)shape.Brush.Material.Img).GetPixel(1, 1).ToArgb());
 		}
 

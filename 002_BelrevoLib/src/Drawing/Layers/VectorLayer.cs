@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Security;
 using System.Drawing.Drawing2D;
 
 using Belrevo.Lib.DataObjects;
@@ -177,7 +178,7 @@ namespace Belrevo.Lib.Drawing.Layers
 			{
 				// Start the xml string.
 				s = "\r\n<Layer layerType='vector'>" +
-					"\r\n\t<LayerName>" + name + "</LayerName>" +
+					"\r\n\t<LayerName>" + SecurityElement.Escape(name) + "</LayerName>" +
 					"\r\n\t<Order>" + order.ToString() + "</Order>" +
 					"\r\n\t<Visible>" + visible.ToString() + "</Visible>" +
 					"\r\n\t<Color>" + pen.Color.ToArgb().ToString() + "</Color>" +
@@ -209,12 +210,12 @@ namespace Belrevo.Lib.Drawing.Layers
 			{
 				// Start the xml string.
 				s = "\r\n<Layer layerType='vector'>" +
-					"\r\n\t<LayerName>" + name + "</LayerName>" +
+					"\r\n\t<LayerName>" + SecurityElement.Escape(name) + "</LayerName>" +
 					"\r\n\t<Order>" + order.ToString() + "</Order>" +
 					"\r\n\t<Visible>" + visible.ToString() + "</Visible>" +
 					"\r\n\t<LineWidth>" + pen.Width.ToString() + "</LineWidth>" +
-					"\r\n    <MaterialID>" + brush.Material.Id + "</MaterialID>" +
-					"\r\n\t<MaterialName>" + brush.Material.Name + "</MaterialName>" +
+					"\r\n    <MaterialID>" + SecurityElement.Escape(brush.Material.Id) + "</MaterialID>" +
+					"\r\n\t<MaterialName>" + SecurityElement.Escape(brush.Material.Name) + "</MaterialName>" +
 					"\r\n\t<MaterialStretched>" + brush.Material.Stretched.ToString() + "</MaterialStretched>" +
 					"\r\n\t<MaterialRotated>" + brush.Material.Rotated.ToString() + "</MaterialRotated>" +
 					"\r\n\t<Filled>" + filled.ToString() + "</Filled>" +
