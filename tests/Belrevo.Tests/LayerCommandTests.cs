@@ -42,6 +42,15 @@ namespace Belrevo.Tests
 		}
 
 		[Fact]
+		public void EmptyVectorLayerRebuildsAtANewSizeAndDisposes()
+		{
+			VectorLayer layer = new VectorLayer(20, 20, "Shape Layer");
+			layer.RebuildFromCommands(40, 30);
+			Assert.Equal(new Size(40, 30), layer.Canvas.Size);
+			layer.Dispose();
+		}
+
+		[Fact]
 		public void UndoingACanvasChangeRestoresSizeAndPlace()
 		{
 			RasterLayer raster = new RasterLayer(60, 60, "Layer 1");

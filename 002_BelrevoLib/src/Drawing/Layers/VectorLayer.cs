@@ -156,14 +156,16 @@ namespace Belrevo.Lib.Drawing.Layers
 
 		#region Methods
 		/// <summary>
-		/// Assumes a path and pen have been set up; only the brush is checked for null.
+		/// A layer made empty or from a canvas has no path, pen or brush to dispose.
 		/// </summary>
 		public override void Dispose()
 		{
 			base.Dispose();
 
-			currentPath.Dispose();
-			pen.Dispose();
+			if (currentPath != null)
+				currentPath.Dispose();
+			if (pen != null)
+				pen.Dispose();
 
 			if (brush != null)
 				brush.Dispose();
@@ -360,8 +362,10 @@ namespace Belrevo.Lib.Drawing.Layers
 			SetupBuffersAndDevices();
 
 			// Clear the previous path.
-			currentPath.Dispose();
-			pen.Dispose();
+			if (currentPath != null)
+				currentPath.Dispose();
+			if (pen != null)
+				pen.Dispose();
 			if (brush != null)
 				brush.Dispose();
 
