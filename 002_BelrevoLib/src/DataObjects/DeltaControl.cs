@@ -55,7 +55,7 @@ namespace Belrevo.Lib.DataObjects
             SetTo(minorValue, ref minor);
 
             // minorLast = true makes the first Next call a major step.
-            errorTerm = major.len / 2;
+            errorTerm = (major.len + 1) / 2;
             minorLast = true;
         }
 
@@ -182,16 +182,16 @@ namespace Belrevo.Lib.DataObjects
                 this.SetFrom(from.X, from.Y);
                 this.SetTo(to.X, to.Y);
 
-                pMajor = X;
-                pMinor = Y;
+                pMajor = from.X;
+                pMinor = from.Y;
             }
             else
             {
                 this.SetFrom(from.Y, from.X);
                 this.SetTo(to.Y, to.X);
 
-                pMajor = Y;
-                pMinor = X;
+                pMajor = from.Y;
+                pMinor = from.X;
                 xMajor = false;
             }
             X = from.X;
