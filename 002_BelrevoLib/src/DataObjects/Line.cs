@@ -92,7 +92,7 @@ namespace Belrevo.Lib.DataObjects
                 double y1 = pt1.Y;
                 double x2 = pt2.X;
                 double y2 = pt2.Y;
-                int x = (int)((m2 * x2 + y2 - y1 - m1 * x1) / (m1 - m2));
+                int x = (int)((m1 * x1 - m2 * x2 + y2 - y1) / (m1 - m2));
                 return x;
             }
         }
