@@ -411,9 +411,8 @@ namespace Belrevo.Lib.DataObjects
                         // Non-numeric suffixes, and 0 or negative numbers (whose index is out of
                         // range), throw and are swallowed by the empty catch.
                         int num = int.Parse(numStr);
-                        // Numbers above 255 are skipped, so slot 256 is never marked used and is
-                        // returned when 1 to 255 are all taken.
-                        if (num > 255)
+                        // Numbers above 256 have no slot and are skipped.
+                        if (num > 256)
                         {
                             continue;
                         }
