@@ -221,10 +221,14 @@ namespace Belrevo.Lib.Utilities
 					//  We have to keep backing up until we find an unvisited point
 					//  which is why we do this in a loop.
 
-					pt = (Point)aList[aList.Count - 1];
-					// The popped point becomes current again on the next pass. If it has no
-					// unvisited neighbours, the next one is popped, and so on.
+					// Back at the start with nowhere to go, the walk is done.
+					if (aList.Count == 1)
+						break;
+
+					// The current point is popped and the one before it becomes current on the next
+					// pass. If it has no unvisited neighbours, it is popped in turn, and so on.
 					aList.RemoveAt(aList.Count - 1);
+					pt = (Point)aList[aList.Count - 1];
 				}
 			}
 
@@ -301,7 +305,7 @@ namespace Belrevo.Lib.Utilities
 
 			// So, we've done one strip of pixels.  Check surrounding pixels
 			//  to find edges
-			for (int x = xMin; x <= xMax + 1; x++)
+			for (int x = xMin; x <= xMax + 1 && x < maxWidth; x++)
 			{
 				// Up
 				if (y - 1 >= 0)
