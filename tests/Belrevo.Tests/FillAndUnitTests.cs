@@ -74,6 +74,27 @@ namespace Belrevo.Tests
 		}
 
 		[Fact]
+		public void FilterFloodFillKeepsToItsRectangle()
+		{
+			// The rectangle's corner is the working copy's origin.
+			Bitmap ring = Ring();
+			ImageFilters.FloodFill(ring, new Point(0, 0), Color.Blue, new Rectangle(10, 10, 10, 10));
+			Assert.Equal(Color.Blue.ToArgb(), ring.GetPixel(12, 12).ToArgb());
+			Assert.Equal(0, ring.GetPixel(2, 2).A);
+
+			Bitmap blank = new Bitmap(20, 20);
+			Assert.Equal(new Rectangle(0, 0, 20, 20), ImageFilters.FloodFill(blank, new Point(5, 5), Color.Blue, new Rectangle(0, 0, 20, 20)));
+			Assert.Equal(Color.Blue.ToArgb(), blank.GetPixel(0, 5).ToArgb());
+
+			GraphicsPath oval = new GraphicsPath();
+			oval.AddEllipse(6, 6, 8, 8);
+			Bitmap selected = Ring();
+			ImageFilters.FloodFill(selected, new Point(10, 10), Color.Blue, new Rectangle(0, 0, 20, 20), new Region(oval));
+			Assert.Equal(Color.Blue.ToArgb(), selected.GetPixel(10, 10).ToArgb());
+			Assert.Equal(0, selected.GetPixel(6, 6).A);
+		}
+
+		[Fact]
 		public void FillPathStepsAlongTheEdge()
 		{
 			// Outside the ring the run reaches the right border.

@@ -223,7 +223,7 @@ namespace Belrevo.Lib.DataObjects
 				--lp;     
 				// Stops at the first pixel that differs from the start colour or was already
 				// visited; pixelsChecked is what keeps the recursion from refilling a span.
-				if (l <= 0 || CheckPixel((byte*)lp, startcolor)==false || pixelsChecked[l,y])
+				if (l < 0 || CheckPixel((byte*)lp, startcolor)==false || pixelsChecked[l,y])
 				{
 					break;
 				}

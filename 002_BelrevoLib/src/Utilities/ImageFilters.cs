@@ -452,7 +452,7 @@ namespace Belrevo.Lib.Utilities
 			// Copy pertinent info
 			Bitmap bitmap = new Bitmap(boundingRect.Width, boundingRect.Height);
 			Graphics gfx = Graphics.FromImage(bitmap);
-			gfx.DrawImage(image, boundingRect, 0, 0, boundingRect.Width, boundingRect.Height, GraphicsUnit.Pixel);
+			gfx.DrawImage(image, new Rectangle(0, 0, boundingRect.Width, boundingRect.Height), boundingRect.X, boundingRect.Y, boundingRect.Width, boundingRect.Height, GraphicsUnit.Pixel);
 
 
 			UnsafeBitmap ub = new UnsafeBitmap(image);
@@ -464,7 +464,7 @@ namespace Belrevo.Lib.Utilities
 
 			// Copy image back in
 			gfx = Graphics.FromImage(image);
-			gfx.DrawImage(bitmap, 0, 0);
+			gfx.DrawImage(bitmap, boundingRect.X, boundingRect.Y);
 			return newRect;
 		}
 
@@ -490,16 +490,17 @@ namespace Belrevo.Lib.Utilities
 			// Copy pertinent info
 			Bitmap bitmap = new Bitmap(boundingRect.Width, boundingRect.Height);
 			Graphics gfx = Graphics.FromImage(bitmap);
-			// Xor with the region paints everything outside it in a colour that differs from the
-			// fill colour, so the fill stops at the region boundary.
-			gfx.SetClip(boundingRegion, CombineMode.Xor);
+			// Excluding the region paints everything outside it in a colour that differs from the
+			// fill colour, so the fill stops at the region boundary (libgdiplus cannot Xor a path
+			// into the clip).
+			gfx.SetClip(boundingRegion, CombineMode.Exclude);
 			if (c == Color.White)
 				gfx.Clear(Color.Black);
 			else
 				gfx.Clear(Color.White);
 			// The clip is reset so the image copy below covers the whole working bitmap.
 			gfx.ResetClip();
-			gfx.DrawImage(image, boundingRect, 0, 0, boundingRect.Width, boundingRect.Height, GraphicsUnit.Pixel);
+			gfx.DrawImage(image, new Rectangle(0, 0, boundingRect.Width, boundingRect.Height), boundingRect.X, boundingRect.Y, boundingRect.Width, boundingRect.Height, GraphicsUnit.Pixel);
 
 
 			UnsafeBitmap ub = new UnsafeBitmap(image);
@@ -512,7 +513,8 @@ namespace Belrevo.Lib.Utilities
 			// Copy image back in
 			gfx = Graphics.FromImage(image);
 			// Only pixels inside the region are written back, so the outside padding never reaches
-			// image.
+			// image. The region, like pt, is in the working bitmap's coordinates.
+			gfx.TranslateTransform(boundingRect.X, boundingRect.Y);
 			gfx.SetClip(boundingRegion, CombineMode.Intersect);
 			gfx.DrawImage(bitmap, 0, 0);
 			gfx.Dispose();
