@@ -116,6 +116,26 @@ namespace Belrevo.Tests
 				Assert.True(Math.Abs(points[i].X - points[i - 1].X) <= 1 && Math.Abs(points[i].Y - points[i - 1].Y) <= 1, points[i - 1] + " to " + points[i]);
 		}
 
+		/// <summary>
+		/// 50 pixels at each of two grey levels.
+		/// </summary>
+		private static int[] Levels(int a, int b)
+		{
+			int[] levels = new int[256];
+			levels[a] += 50;
+			levels[b] += 50;
+			return levels;
+		}
+
+		[Fact]
+		public void ThresholdFallsBetweenTheTwoMeans()
+		{
+			Assert.Equal(120, ImageFilters.DiscoverThreshold(Levels(40, 200)));
+			// Both levels below the first threshold, and an all-black image.
+			Assert.Equal(70, ImageFilters.DiscoverThreshold(Levels(40, 100)));
+			Assert.Equal(0, ImageFilters.DiscoverThreshold(Levels(0, 0)));
+		}
+
 		[Fact]
 		public void UnitsConvertBothWays()
 		{

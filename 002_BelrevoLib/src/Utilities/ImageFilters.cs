@@ -713,7 +713,9 @@ namespace Belrevo.Lib.Utilities
 				{
 					fm += histogram[i] * i;
 				}
-				fm /= (hist[from - 1]);
+				// A class with no pixels takes the threshold itself as its mean.
+				long below = (from > 0 ? hist[from - 1] : 0);
+				fm = (below > 0 ? fm / below : from);
 
 
 				tm = 0;
@@ -721,9 +723,7 @@ namespace Belrevo.Lib.Utilities
 				{
 					tm += histogram[i] * i;
 				}
-				// The upper sum is divided by the total count, hist[255], not by the count above
-				// the threshold.
-				tm /= (hist[255]);
+				tm = (hist[255] > below ? tm / (hist[255] - below) : from);
 
 				// For example, means of 40 and 100 give a next threshold of 70.
 				mean = (int)((fm + tm) / 2);
