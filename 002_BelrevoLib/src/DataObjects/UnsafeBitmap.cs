@@ -45,6 +45,7 @@ namespace Belrevo.Lib.DataObjects
 			Bitmap temp = new Bitmap(bitmap.Width, bitmap.Height, PixelFormat.Format32bppArgb);
 			Graphics g = Graphics.FromImage(temp);
 			g.DrawImage(bitmap, 0, 0, bitmap.Width, bitmap.Height);
+			g.Dispose();
 			this.bitmap = temp;
 		}
 

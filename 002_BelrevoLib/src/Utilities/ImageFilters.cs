@@ -453,6 +453,7 @@ namespace Belrevo.Lib.Utilities
 			Bitmap bitmap = new Bitmap(boundingRect.Width, boundingRect.Height);
 			Graphics gfx = Graphics.FromImage(bitmap);
 			gfx.DrawImage(image, new Rectangle(0, 0, boundingRect.Width, boundingRect.Height), boundingRect.X, boundingRect.Y, boundingRect.Width, boundingRect.Height, GraphicsUnit.Pixel);
+			gfx.Dispose();
 
 
 			UnsafeBitmap ub = new UnsafeBitmap(image);
@@ -460,11 +461,14 @@ namespace Belrevo.Lib.Utilities
 
 			// Fill in image prior to copying back
 			Rectangle newRect = ub.FloodFill(bitmap, pt, c);
+			ub.Dispose();
 
 
 			// Copy image back in
 			gfx = Graphics.FromImage(image);
 			gfx.DrawImage(bitmap, boundingRect.X, boundingRect.Y);
+			gfx.Dispose();
+			bitmap.Dispose();
 			return newRect;
 		}
 
@@ -501,6 +505,7 @@ namespace Belrevo.Lib.Utilities
 			// The clip is reset so the image copy below covers the whole working bitmap.
 			gfx.ResetClip();
 			gfx.DrawImage(image, new Rectangle(0, 0, boundingRect.Width, boundingRect.Height), boundingRect.X, boundingRect.Y, boundingRect.Width, boundingRect.Height, GraphicsUnit.Pixel);
+			gfx.Dispose();
 
 
 			UnsafeBitmap ub = new UnsafeBitmap(image);
@@ -508,6 +513,7 @@ namespace Belrevo.Lib.Utilities
 
 			// Fill in image prior to copying back
 			Rectangle newRect = ub.FloodFill(bitmap, pt, c);
+			ub.Dispose();
 
 
 			// Copy image back in
@@ -519,6 +525,7 @@ namespace Belrevo.Lib.Utilities
 			gfx.DrawImage(bitmap, 0, 0);
 			gfx.Dispose();
 			gfx = null;
+			bitmap.Dispose();
 			return newRect;
 		}
 
@@ -811,6 +818,7 @@ namespace Belrevo.Lib.Utilities
 			Bitmap res = (Bitmap)image.Clone();
 			Graphics gfx = Graphics.FromImage(res);
 			gfx.Clear(bgColor);
+			gfx.Dispose();
 
 
 			// Create a pristine copy
@@ -871,6 +879,8 @@ namespace Belrevo.Lib.Utilities
 						gfx.FillEllipse(br, x - pen.Width / 2, y - pen.Width / 2, pen.Width, pen.Width);
 				}
 			}
+			gfx.Dispose();
+			br.Dispose();
 
 			compare.Bitmap.Dispose();
 			return pristine.Bitmap;
@@ -1184,6 +1194,8 @@ namespace Belrevo.Lib.Utilities
 						gfx.FillEllipse(br, x - xdimHalf, y - xdimHalf, xdim, xdim);
 				}
 			}
+			gfx.Dispose();
+			br.Dispose();
 
 			compare.Bitmap.Dispose();
 			edges = null;
