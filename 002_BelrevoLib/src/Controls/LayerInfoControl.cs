@@ -387,10 +387,10 @@ namespace Belrevo.Lib.Controls
 		private void projectName_Leave(object sender, EventArgs e)
 		{
 			// An empty name is refused and the field goes back to the current name; nothing is
-			// added to history.
+			// added to history, nor for a name left as it was.
 			if(projectName.Text.Length == 0)
 				projectName.Text = currentLayer.Name;
-			else
+			else if(projectName.Text != currentLayer.Name)
 			{
 				// The rename command is recorded before the name changes, so it can keep the old
 				// name for undo.
