@@ -556,6 +556,7 @@ namespace Belrevo.Lib.Controls
                 GlobalApplicationSettings.LayerControl.SetCurrentLayer(layer);
                 GlobalApplicationSettings.CurrentView.Focus();
             }
+            dlg.Dispose();
         }
 
         /// <summary>
