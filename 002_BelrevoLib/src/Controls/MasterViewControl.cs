@@ -744,11 +744,11 @@ namespace Belrevo.Lib.Controls
 
 			Point p = GetDocPoint();
 
-			// TranslateTransform adds to the transform. The later call with (0, 0) has no effect,
-			// and this Graphics is not disposed in this method.
+			// TranslateTransform adds to the transform. The later call with (0, 0) has no effect.
 			g.TranslateTransform(p.X, p.Y);
 			g.DrawImage(backBuffer, 0, 0);
 			g.TranslateTransform(0, 0);
+			g.Dispose();
 		}
 
 		/// <summary>
@@ -820,6 +820,7 @@ namespace Belrevo.Lib.Controls
 				g.DrawPath(selectionPen, selectPath);
 				path.Dispose();
 			}
+			g.Dispose();
 		}
 
 		#endregion
@@ -1276,7 +1277,10 @@ namespace Belrevo.Lib.Controls
 				if(!mouseDown && currentLayer is VectorLayer && vectorGrabbers != null && mouseInVectorGrabber == false)
 				{	
 					// hit cordinates on line
-					if(((VectorLayer)currentLayer).CurrentPath.IsOutlineVisible(p, outlinePen, this.CreateGraphics()))
+					Graphics graph = this.CreateGraphics();
+					bool onLine = ((VectorLayer)currentLayer).CurrentPath.IsOutlineVisible(p, outlinePen, graph);
+					graph.Dispose();
+					if(onLine)
 					{
 						modifyVectorPoint = p;
 						modifyVectorMenu.Show(this, new Point(e.X, e.Y));
@@ -2274,6 +2278,7 @@ namespace Belrevo.Lib.Controls
 				}
 
 				testPath.Dispose();
+				graph.Dispose();
 				SetCursor();
 			}
 		}
@@ -2395,6 +2400,7 @@ namespace Belrevo.Lib.Controls
 				{
 					Bitmap bmp = new Bitmap(GlobalApplicationSettings.GridWidth, GlobalApplicationSettings.GridHeight);
 					Graphics g = Graphics.FromImage(bmp);
+					Pen pen = new Pen(Color.FromArgb(230,230,240), 1);
 					g.Clear(backColor);
 
 					// GridWidth and GridHeight must be at least 5, otherwise the step is 0 and the
@@ -2403,13 +2409,16 @@ namespace Belrevo.Lib.Controls
 					int h = bmp.Height/5;
 	
 					for(int x = 0; x < bmp.Width; x+=w)
-						g.DrawLine(new Pen(Color.FromArgb(230,230,240), 1), x, 0, x, bmp.Height);
+						g.DrawLine(pen, x, 0, x, bmp.Height);
 
 					for(int y = 0; y < bmp.Height; y+=h)
-						g.DrawLine(new Pen(Color.FromArgb(230,230,240), 1), 0, y, bmp.Width, y);
+						g.DrawLine(pen, 0, y, bmp.Width, y);
 
-					g.DrawLine(new Pen(Color.FromArgb(230,230,240), 2), 0, bmp.Height, bmp.Width, bmp.Height);
-					g.DrawLine(new Pen(Color.FromArgb(230,230,240), 2), bmp.Width, 0, bmp.Width, bmp.Height);
+					pen.Width = 2;
+					g.DrawLine(pen, 0, bmp.Height, bmp.Width, bmp.Height);
+					g.DrawLine(pen, bmp.Width, 0, bmp.Width, bmp.Height);
+					pen.Dispose();
+					g.Dispose();
 					backBrush = new BelrevoBrush(bmp);
 					bmp.Dispose();
 				}
