@@ -97,6 +97,12 @@ namespace Belrevo.Tests
 				Undo(smi);
 				Undo(smi);
 				Assert.Equal(before, Pixels(layer.Canvas));
+
+				// Stored settings load into the panel whole, as at start-up.
+				GlobalApplicationSettings.EraserHeadType = 0;
+				GlobalApplicationSettings.EraserHeadSize = 12;
+				GlobalApplicationSettings.ToolSettings.UpdateToolSettings();
+				Assert.Equal(new[] { 0, 12 }, new[] { GlobalApplicationSettings.EraserHeadType, GlobalApplicationSettings.EraserHeadSize });
 				CloseAll(smi);
 			});
 		}
@@ -188,6 +194,8 @@ namespace Belrevo.Tests
 						dlg.DialogResult = DialogResult.OK;
 					});
 					DragOn(view, new Point(5, 5));
+					// Escape while the text floats leaves it to be placed.
+					Call(view, "OnKeyDown", new KeyEventArgs(Keys.Escape));
 					Hover(view, 30, 40);
 					DragOn(view, new Point(50, 20));
 				}
@@ -338,6 +346,9 @@ namespace Belrevo.Tests
 				Assert.Equal(ToolType.DROPPER, GlobalApplicationSettings.ToolControl.CurrentTool);
 				Hover(view, 5, 5);
 				Assert.Equal(Red, ((Color)Field(colors, "testColor")).ToArgb());
+				// Below the canvas or on a clear pixel nothing is picked.
+				Hover(view, 5, 45);
+				DragOn(view, new Point(5, 45));
 				DragOn(view, new Point(30, 30));
 				Assert.Equal(ToolType.DROPPER, GlobalApplicationSettings.ToolControl.CurrentTool);
 				DragOn(view, new Point(5, 5));
