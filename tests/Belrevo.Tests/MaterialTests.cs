@@ -149,6 +149,64 @@ namespace Belrevo.Tests
 		}
 
 		[Fact]
+		public void BackgroundPickerReopenedAfterACancelledLayoutShowsThePreviousOne()
+		{
+			TestProgram.Run(smi =>
+			{
+				TestProgram.NewStencil(smi, 40, 40);
+				MaterialItem material = NewMaterial();
+				GlobalApplicationSettings.ToolControl.CurrentTool = ToolType.PREVIEW;
+				PickBackground(material, false, false);
+				TestProgram.Answer<MaterialPicker>(dlg =>
+				{
+					((RadioButton)TestProgram.Field(dlg, "stretchedRadioButton")).Checked = true;
+					TestProgram.Call(dlg, "cancelButton_Click", dlg, EventArgs.Empty);
+				});
+				object swatches = Swatches();
+				TestProgram.Call(swatches, "bgPanel_Click", swatches, EventArgs.Empty);
+				TestProgram.Answer<MaterialPicker>(dlg =>
+				{
+					// As the window manager activates it on opening.
+					TestProgram.Call(dlg, "OnActivated", EventArgs.Empty);
+					TestProgram.Call(dlg, "okButton_Click", dlg, EventArgs.Empty);
+				});
+				TestProgram.Call(swatches, "bgPanel_Click", swatches, EventArgs.Empty);
+
+				Assert.Equal(material.Id, GlobalApplicationSettings.BgPreviewMat.Id);
+				Edit();
+				TestProgram.Click(smi, "closeAllMenuItem");
+			});
+		}
+
+		[Fact]
+		public void BackgroundPickerKeepsTheChoiceWhenItIsActivatedAgain()
+		{
+			TestProgram.Run(smi =>
+			{
+				TestProgram.NewStencil(smi, 40, 40);
+				MaterialItem first = NewMaterial();
+				MaterialItem second = NewMaterial();
+				GlobalApplicationSettings.ToolControl.CurrentTool = ToolType.PREVIEW;
+				PickBackground(first, false, false);
+				TestProgram.Answer<MaterialPicker>(dlg =>
+				{
+					// Activated on opening, and again when an error box over it closes.
+					TestProgram.Call(dlg, "OnActivated", EventArgs.Empty);
+					SelectMaterial(dlg, second);
+					TestProgram.Call(dlg, "OnActivated", EventArgs.Empty);
+					((RadioButton)TestProgram.Field(dlg, "stretchedRadioButton")).Checked = true;
+					TestProgram.Call(dlg, "okButton_Click", dlg, EventArgs.Empty);
+				});
+				object swatches = Swatches();
+				TestProgram.Call(swatches, "bgPanel_Click", swatches, EventArgs.Empty);
+
+				Assert.Equal(MaterialItem.BuildTestId(second.Name, false, true), GlobalApplicationSettings.BgPreviewMat.Id);
+				Edit();
+				TestProgram.Click(smi, "closeAllMenuItem");
+			});
+		}
+
+		[Fact]
 		public void FalloutPreviewMarksTheHolesAndEditReturnsToTheTool()
 		{
 			TestProgram.Run(smi =>

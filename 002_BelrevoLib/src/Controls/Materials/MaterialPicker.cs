@@ -39,6 +39,8 @@ namespace Belrevo.Lib.Controls.Materials
 		private MaterialItem currentMaterial = null;
 		private MaterialItem previousMaterial = null;
 		private Bitmap nullImage = null;
+		// Set when a previous material is given, so the controls are restored from it once.
+		private bool restorePrevious = false;
 		private System.Windows.Forms.RadioButton asShownRadioButton;
 		private System.Windows.Forms.RadioButton rotate90RadioButton;
 		#endregion
@@ -321,14 +323,19 @@ namespace Belrevo.Lib.Controls.Materials
 			else
 				this.okButton.Enabled = false;
 
-			if ( previousMaterial != null )
+			// Only on the first activation after PreviousMaterial is set, so a later one (e.g. when
+			// an error box closes) keeps the user's choice.
+			if ( previousMaterial != null && restorePrevious )
 			{
+				restorePrevious = false;
 				// baseMaterial must be set before the radio buttons. Checking Stretched or Rotate
 				// 90 unchecks Tiled or As Shown, whose handlers rebuild the current material from
-				// it.
+				// it. Each partner is set as well, so each group keeps one button checked.
 				this.baseMaterial = GlobalApplicationSettings.CurrentDocument.MaterialLibrary[ previousMaterial.BaseId ];
 				this.stretchedRadioButton.Checked = previousMaterial.Stretched;
+				this.tiledRadioButton.Checked = !previousMaterial.Stretched;
 				this.rotate90RadioButton.Checked = previousMaterial.Rotated;
+				this.asShownRadioButton.Checked = !previousMaterial.Rotated;
 			}
 
 			// Reset the control (show the current and previous material images)
@@ -350,6 +357,7 @@ namespace Belrevo.Lib.Controls.Materials
 			{
 				previousMaterial = value;
 				currentMaterial = value;
+				restorePrevious = true;
 			}
 		}
 
