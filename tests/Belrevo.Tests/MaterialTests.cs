@@ -70,7 +70,7 @@ namespace Belrevo.Tests
 			return ((Bitmap)TestProgram.Field(view, "previewImage")).GetPixel(x, y).ToArgb();
 		}
 
-		private static void SelectMaterial(Form picker, MaterialItem material)
+		private static void SelectMaterial(Control picker, MaterialItem material)
 		{
 			foreach (ListViewItem item in ((ListView)TestProgram.Field(picker, "materialListView")).Items)
 				if (item.Text == material.Name) item.Selected = true;
@@ -202,6 +202,27 @@ namespace Belrevo.Tests
 
 				Assert.Equal(MaterialItem.BuildTestId(second.Name, false, true), GlobalApplicationSettings.BgPreviewMat.Id);
 				Edit();
+				TestProgram.Click(smi, "closeAllMenuItem");
+			});
+		}
+
+		[Fact]
+		public void BackgroundPickerControlRebuildsTheMaterialForTheLayoutAndOrientation()
+		{
+			TestProgram.Run(smi =>
+			{
+				TestProgram.NewStencil(smi, 40, 40);
+				MaterialItem material = NewMaterial();
+				Form host = new Form();
+				BgMaterialPicker picker = new BgMaterialPicker();
+				host.Controls.Add(picker);
+				host.Show();
+				SelectMaterial(picker, material);
+				((RadioButton)TestProgram.Field(picker, "stretchedRadioButton")).Checked = true;
+				((RadioButton)TestProgram.Field(picker, "rotate90RadioButton")).Checked = true;
+
+				Assert.Equal(MaterialItem.BuildTestId(material.Name, true, true), picker.CurrentMaterial.Id);
+				host.Dispose();
 				TestProgram.Click(smi, "closeAllMenuItem");
 			});
 		}

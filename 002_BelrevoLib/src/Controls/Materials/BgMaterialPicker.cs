@@ -24,6 +24,8 @@ namespace Belrevo.Lib.Controls.Materials
         private MaterialItem currentMaterial = null;
         private MaterialItem previousMaterial = null;
         private Bitmap nullImage = null;
+        // Set when a previous material is given, so the controls are restored from it once.
+        private bool restorePrevious = false;
 
         private ListView materialListView;
         private Panel previousMaterialPanel;
@@ -43,9 +45,11 @@ namespace Belrevo.Lib.Controls.Materials
         public BgMaterialPicker()
         {
             InitializeComponent();            
-            // Wired here by hand; the layout and orientation radio handlers are not attached in
-            // InitializeComponent.
+            // Wired here by hand, with the layout and orientation radio handlers, which are not
+            // attached in InitializeComponent.
             materialListView.SelectedIndexChanged += new EventHandler(materialListView_SelectedIndexChanged);
+            tiledRadioButton.CheckedChanged += new EventHandler(tiledRadioButton_CheckedChanged);
+            asShownRadioButton.CheckedChanged += new EventHandler(asShownRadioButton_CheckedChanged);
 
             // setup the null image (used for empty previous and current image boxes)
             nullImage = new Bitmap(previousMaterialPanel.Width, previousMaterialPanel.Height);
@@ -250,14 +254,18 @@ namespace Belrevo.Lib.Controls.Materials
             if (materialListView.Items.Count == 0)
                 LoadMaterialsList();
 
-            // if the previous image was set, lets update the controls
-            if (previousMaterial != null)
+            // if the previous image was set since the last restore, lets update the controls
+            if (previousMaterial != null && restorePrevious)
             {
-                // Restores the base material and the radio buttons from the stored variant, so a
-                // change of layout or orientation rebuilds from the same base.
+                restorePrevious = false;
+                // Restores the base material and the radio buttons (each with its partner, so each
+                // group keeps one checked) from the stored variant, so a change of layout or
+                // orientation rebuilds from the same base.
                 baseMaterial = GlobalApplicationSettings.CurrentDocument.MaterialLibrary[previousMaterial.BaseId];
                 stretchedRadioButton.Checked = previousMaterial.Stretched;
+                tiledRadioButton.Checked = !previousMaterial.Stretched;
                 rotate90RadioButton.Checked = previousMaterial.Rotated;
+                asShownRadioButton.Checked = !previousMaterial.Rotated;
             }
 
             // Runs after the radio buttons are set, so the panels show the stored previous and
@@ -277,6 +285,7 @@ namespace Belrevo.Lib.Controls.Materials
                 // from the same choice.
                 previousMaterial = value;
                 currentMaterial = value;
+                restorePrevious = true;
             }
         }
 
@@ -363,6 +372,8 @@ namespace Belrevo.Lib.Controls.Materials
                 else
                     if( rotate90RadioButton.Checked )
                         currentMaterial = baseMaterial.Copy(rotate90RadioButton.Checked);
+                    else
+                        currentMaterial = baseMaterial;
 
                 // add the current material to the collection (used for saving, etc.)
                 GlobalApplicationSettings.CurrentDocument.MaterialLibrary.Add(currentMaterial);
@@ -373,8 +384,8 @@ namespace Belrevo.Lib.Controls.Materials
         }
 
         /// <summary>
-        /// Fires for both buttons in the group, one unchecking and one checking, so the material is
-        /// rebuilt twice per switch.
+        /// Each handler is on one button of its group, whose Checked changes whichever button of
+        /// the pair is picked, so the material is rebuilt once per switch.
         /// </summary>
         private void tiledRadioButton_CheckedChanged(object sender, EventArgs e)
         {
