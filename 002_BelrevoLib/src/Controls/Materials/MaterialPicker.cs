@@ -472,11 +472,14 @@ namespace Belrevo.Lib.Controls.Materials
 			else 
 			{
 				// Stretched copies are sized to the document's width and height. Rotated tiled
-				// copies are built by Copy with the rotation flag only.
+				// copies are built by Copy with the rotation flag only; tiled as shown is the base
+				// material itself.
 				if( this.stretchedRadioButton.Checked == true )
 					this.currentMaterial = this.baseMaterial.Copy( this.rotate90RadioButton.Checked, GlobalApplicationSettings.CurrentDocument.Width, GlobalApplicationSettings.CurrentDocument.Height );
 				else if(this.rotate90RadioButton.Checked == true )
 					this.currentMaterial = this.baseMaterial.Copy( this.rotate90RadioButton.Checked );
+				else
+					this.currentMaterial = this.baseMaterial;
 
 				GlobalApplicationSettings.CurrentDocument.MaterialLibrary.Add( this.currentMaterial );
 			}
