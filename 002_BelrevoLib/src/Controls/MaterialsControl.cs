@@ -87,10 +87,12 @@ namespace Belrevo.Lib.Controls
 			centerFormat.Alignment = StringAlignment.Center;
 			centerFormat.LineAlignment = StringAlignment.Center;
 
-			g.DrawString("M", new Font("Microsoft Sans Serif", 12), Brushes.Black, new RectangleF(0, 0, fgPanel.Width, fgPanel.Height), centerFormat);
+			Font font = new Font("Microsoft Sans Serif", 12);
+			g.DrawString("M", font, Brushes.Black, new RectangleF(0, 0, fgPanel.Width, fgPanel.Height), centerFormat);
 
 			g.Dispose();
-			p.Dispose();
+			font.Dispose();
+			centerFormat.Dispose();
 
 			fgPanel.Click += new EventHandler(fgPanel_Click);
 			bgPanel.Click += new EventHandler(bgPanel_Click);

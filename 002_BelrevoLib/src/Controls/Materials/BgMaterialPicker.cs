@@ -81,6 +81,7 @@ namespace Belrevo.Lib.Controls.Materials
                 {
                     components.Dispose();
                 }
+                nullImage.Dispose();
             }
             base.Dispose( disposing );
         }

@@ -271,6 +271,7 @@ namespace Belrevo.Lib.Controls.Materials
 
 			if ( dlg.ShowDialog( this ) == DialogResult.Cancel ) 
 			{
+				dlg.Dispose();
 				return;
 			}
 			try 
@@ -290,6 +291,7 @@ namespace Belrevo.Lib.Controls.Materials
 			{
 				MessageBox.Show( dlg.FileName + " does not point to valid image file.  Please select a different file and try again.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
+			dlg.Dispose();
 		}
 
 		private void OnMaterialSelectedIndexChanged( object sender, EventArgs e )

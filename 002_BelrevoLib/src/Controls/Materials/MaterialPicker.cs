@@ -63,8 +63,8 @@ namespace Belrevo.Lib.Controls.Materials
 			// Starting outside the bitmap lets the 4-pixel stroke reach into the corners.
 			g.DrawLine( pen, -2, -2, this.previousMaterialPanel.Width, this.previousMaterialPanel.Height );
 			g.DrawLine( pen, -2, this.previousMaterialPanel.Height, this.previousMaterialPanel.Width, -2 );
-			// The bitmap is kept for the form's lifetime, and only the drawing objects are
-			// released.
+			// The bitmap is kept for the form's lifetime and released in Dispose; only the drawing
+			// objects are released here.
 			g.Dispose();
 			pen.Dispose();
 
@@ -82,6 +82,7 @@ namespace Belrevo.Lib.Controls.Materials
 				{
 					components.Dispose();
 				}
+				nullImage.Dispose();
 			}
 			base.Dispose( disposing );
 		}
@@ -425,6 +426,7 @@ namespace Belrevo.Lib.Controls.Materials
 
 			if ( dlg.ShowDialog( this ) == DialogResult.Cancel ) 
 			{
+				dlg.Dispose();
 				return;
 			}
 			try 
@@ -441,6 +443,7 @@ namespace Belrevo.Lib.Controls.Materials
 			{
 				MessageBox.Show( dlg.FileName + " does not point to valid image file.  Please select a different file and try again.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
+			dlg.Dispose();
 		}
 
 		private void materialListView_SelectedIndexChanged(object sender, System.EventArgs e)
