@@ -582,14 +582,14 @@ namespace Belrevo.UI
 			this.lastWidth = this.Width;
 			this.lastHeight = this.Height;
 
-			// The ranges are set before the values, so each new value is held to plus or minus the
-			// original size.
+			// The ranges are set before the values, and each new value is clamped to plus or minus
+			// the original size, which a canvas more than three times as large would pass.
 			this.topUpDown.Maximum = this.origHeight;
 			this.topUpDown.Minimum = this.origHeight * -1;
-			this.topUpDown.Value += heightDiff;
+			this.topUpDown.Value = Math.Max( this.topUpDown.Minimum, Math.Min( this.topUpDown.Maximum, this.topUpDown.Value + heightDiff ) );
 			this.leftUpDown.Maximum = this.origWidth;
 			this.leftUpDown.Minimum = this.origWidth * -1;
-			this.leftUpDown.Value += widthDiff;
+			this.leftUpDown.Value = Math.Max( this.leftUpDown.Minimum, Math.Min( this.leftUpDown.Maximum, this.leftUpDown.Value + widthDiff ) );
 		}
 
 		/// <summary>
@@ -764,12 +764,14 @@ namespace Belrevo.UI
 			this.lastWidth = this.Width;
 			this.lastHeight = this.Height;
 
+			// Clamped as in RecalcSpinners, since half the difference passes the range once the
+			// canvas is more than three times the document.
 			this.topUpDown.Maximum = this.origHeight;
 			this.topUpDown.Minimum = this.origHeight * -1;
-			this.topUpDown.Value = heightDiff / 2;
+			this.topUpDown.Value = Math.Max( this.topUpDown.Minimum, Math.Min( this.topUpDown.Maximum, heightDiff / 2 ) );
 			this.leftUpDown.Maximum = this.origWidth;
 			this.leftUpDown.Minimum = this.origWidth * -1;
-			this.leftUpDown.Value = widthDiff / 2;
+			this.leftUpDown.Value = Math.Max( this.leftUpDown.Minimum, Math.Min( this.leftUpDown.Maximum, widthDiff / 2 ) );
 
 			this.DrawPanel();
 		}

@@ -266,6 +266,36 @@ namespace Belrevo.Tests
 		}
 
 		[Fact]
+		public void CanvasSizePastThreeTimesKeepsTheOffsetInRange()
+		{
+			TestProgram.Run(smi =>
+			{
+				ProjectDocument doc = TestProgram.NewStencil(smi, 40, 30).Document;
+				Block(doc.Layers[0], Color.Red, 0, 0, 2, 2);
+				Point grown = Point.Empty, centred = Point.Empty;
+				TestProgram.Answer<CanvasSizeDlg>(dlg =>
+				{
+					TextBox width = (TextBox)TestProgram.Field(dlg, "width");
+					width.Text = "130";
+					TestProgram.Call(dlg, "width_Leave", width, EventArgs.Empty);
+					grown = dlg.Offset;
+					((NumericUpDown)TestProgram.Field(dlg, "leftUpDown")).Value = 0;
+					TestProgram.Call(dlg, "centerButton_Click", dlg, EventArgs.Empty);
+					centred = dlg.Offset;
+					TestProgram.Call(dlg, "okButton_Click", dlg, EventArgs.Empty);
+				});
+				TestProgram.Click(smi, "canvasSizeMenuItem");
+
+				// Half the growth is more than the original size, so the offsets stop at it.
+				Assert.Equal(new Point(40, 30), grown);
+				Assert.Equal(new Point(40, 30), centred);
+				Assert.Equal(new Size(130, 98), new Size(doc.Width, doc.Height));
+				Assert.Equal(Color.Red.ToArgb(), doc.Layers[0].Canvas.GetPixel(40, 30).ToArgb());
+				TestProgram.CloseAll(smi);
+			});
+		}
+
+		[Fact]
 		public void ResizeStencilScalesEveryLayerWithUndo()
 		{
 			TestProgram.Run(smi =>
