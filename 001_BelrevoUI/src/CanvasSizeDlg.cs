@@ -367,6 +367,14 @@ namespace Belrevo.UI
 
 		private void okButton_Click(object sender, System.EventArgs e)
 		{
+			// Enter presses OK while a size box may still have the focus. Moving the focus here
+			// runs that box's Leave check, and the dialog stays open when the check keeps it there.
+			this.ActiveControl = this.okButton;
+			if ( this.ActiveControl != this.okButton )
+			{
+				this.DialogResult = DialogResult.None;
+				return;
+			}
 			this.DialogResult = DialogResult.OK;
 			this.Close();
 		}

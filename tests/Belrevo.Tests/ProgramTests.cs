@@ -296,6 +296,30 @@ namespace Belrevo.Tests
 		}
 
 		[Fact]
+		public void CanvasSizeOkChecksTheBoxStillBeingTyped()
+		{
+			TestProgram.Run(smi =>
+			{
+				ProjectDocument doc = TestProgram.NewStencil(smi, 40, 30).Document;
+				System.Collections.ArrayList messages = null;
+				TestProgram.Answer<CanvasSizeDlg>(dlg =>
+				{
+					// OK is pressed, as Enter presses it, with the focus still in the width box.
+					TextBox width = (TextBox)TestProgram.Field(dlg, "width");
+					dlg.ActiveControl = width;
+					width.Text = "ten";
+					messages = TestProgram.Messages(dlg, () => ((Button)TestProgram.Field(dlg, "okButton")).PerformClick());
+					dlg.DialogResult = DialogResult.Cancel;
+				});
+				TestProgram.Click(smi, "canvasSizeMenuItem");
+
+				Assert.Equal(new[] { "Invalid Data Entered.  Please Re-enter." }, messages.ToArray());
+				Assert.Equal(new Size(40, 30), new Size(doc.Width, doc.Height));
+				TestProgram.CloseAll(smi);
+			});
+		}
+
+		[Fact]
 		public void ResizeStencilScalesEveryLayerWithUndo()
 		{
 			TestProgram.Run(smi =>
