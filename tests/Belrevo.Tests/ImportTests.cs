@@ -171,6 +171,36 @@ namespace Belrevo.Tests
 		}
 
 		[Fact]
+		public void CropStartingLeftOfTheImageKeepsOnlyTheSelectedPart()
+		{
+			// A tall image shows with a wide margin on each side of it.
+			string png = Write(30, 60, Color.White, Rectangle.Empty, ImageFormat.Png);
+			TestProgram.Run(smi =>
+			{
+				TestProgram.NewStencil(smi, 100, 100);
+				Size shown = Size.Empty, cut = Size.Empty;
+				TestProgram.Answer<ImportImageDlg>(dlg =>
+				{
+					Choose(dlg, png, false);
+					Press(dlg, "nextButton");
+					Control step2 = Step(dlg, 2);
+					PictureBox box = (PictureBox)TestProgram.Field(step2, "pictureBox1");
+					int left = (box.Width - box.Image.Width) / 2;
+					shown = box.Image.Size;
+					// From the box's top-left corner to the middle of the image and past its foot.
+					TestProgram.Call(step2, "pictureBox1_MouseDown", box, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+					TestProgram.Call(step2, "pictureBox1_MouseUp", box, new MouseEventArgs(MouseButtons.Left, 1, left + shown.Width / 2, box.Height + 10, 0));
+					cut = ((IIWStep2)step2).DataObject.Step1Image.Size;
+					Press(dlg, "cancelButton");
+				});
+				Import();
+				Assert.Equal(new Size(shown.Width / 2, shown.Height), cut);
+				TestProgram.Click(smi, "closeAllMenuItem");
+			});
+			File.Delete(png);
+		}
+
+		[Fact]
 		public void NotAnImageIsRefusedAndCancelAddsNothing()
 		{
 			string text = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");

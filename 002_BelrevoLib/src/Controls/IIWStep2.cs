@@ -347,12 +347,10 @@ namespace Belrevo.Lib.Controls
 
 				rect.X -= moveX;
 				rect.Y -= moveY;
-				// Clamped so a selection that starts outside the image begins at its edge.
-				rect.X = Math.Max(rect.X, 0);
-				rect.Y = Math.Max(rect.Y, 0);
-				
-				rect.Width = Math.Min(rect.Width, pictureBox1.Image.Width);
-				rect.Height = Math.Min(rect.Height, pictureBox1.Image.Height);
+				// Only the part of the selection on the image is cut, so a selection that starts
+				// or ends outside the image stops at its edges. One wholly outside crops nothing.
+				rect.Intersect(new Rectangle(0, 0, pictureBox1.Image.Width, pictureBox1.Image.Height));
+				if (rect.Width == 0 || rect.Height == 0) return;
 
 				Bitmap bmp = ResizeUtility.CutImage((Bitmap)pictureBox1.Image, rect);
 				RefreshImage(bmp);
