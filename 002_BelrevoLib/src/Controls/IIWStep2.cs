@@ -302,6 +302,8 @@ namespace Belrevo.Lib.Controls
 			matrix.RotateAt((float)angle, new PointF(x,y));
 			g2.Transform = matrix;
 			g2.DrawImage(pictureBox1.Image, 0,0, pictureBox1.Image.Width, pictureBox1.Image.Height);
+			g2.Dispose();
+			matrix.Dispose();
 			RefreshImage(bmp2);
 			this.Cursor = System.Windows.Forms.Cursors.Default;
 		}
