@@ -978,8 +978,10 @@ namespace Belrevo.UI
 			if (!suspendResize)
 			{
 				// Activation also records the current bounds and maximized state once loading is
-				// finished.
-				GlobalApplicationSettings.WindowRect = this.Bounds ;
+				// finished. As in SMI_Resize, the bounds are kept only when not maximized, so
+				// WindowRect keeps the last normal bounds for restoring.
+				if (this.WindowState != FormWindowState.Maximized)
+					GlobalApplicationSettings.WindowRect = this.Bounds ;
 				GlobalApplicationSettings.Maximized = this.WindowState == FormWindowState.Maximized;
 			}
 		}
