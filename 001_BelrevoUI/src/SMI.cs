@@ -1022,6 +1022,9 @@ namespace Belrevo.UI
 
 		private void view_Closed(object sender, System.EventArgs e)
 		{
+			// The closed view no longer follows tool changes, so it is not kept referenced.
+			ToolTypeChanged -= new ToolTypeChangedEventHandler( ((ProjectDocumentView) sender).ProjectDocumentView_ToolTypeChanged );
+
 			// The last stencil window is going away when no child but the closing one is left
 			// (Mono has already taken the closing child out of MdiChildren when Closed fires).
 			// Only then are the current document and the menus cleared.
