@@ -612,7 +612,7 @@ namespace Belrevo.Lib.Controls
 			Color sample = colorWheel.GetPixel(colorPoint.X, colorPoint.Y);
 			// A sample equal to the control's BackColor is treated as a point outside the wheel,
 			// and the brightness bar is left unchanged.
-			if (sample == this.BackColor) 
+			if (sample.ToArgb() == this.BackColor.ToArgb()) 
 				return;
 			RedrawBrightness(sample);
 		}
