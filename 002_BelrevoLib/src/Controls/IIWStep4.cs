@@ -388,6 +388,7 @@ namespace Belrevo.Lib.Controls
 				// The image is built from so.Step4Image resized to the current pixel sizes, so so
 				// must be set before this is read.
 				Bitmap image = Belrevo.Lib.Utilities.ResizeUtility.Resize(so.Step4Image, Width, Height);
+				Bitmap resized = image;
 				// In outline mode a size of 1 uses the colour overload, while larger sizes use a
 				// pen of that width. Fill mode recolours the foreground against white instead.
 				if(!fillCutoutRadioButton.Checked)
@@ -397,6 +398,8 @@ namespace Belrevo.Lib.Controls
 						image = Belrevo.Lib.Utilities.ImageFilters.MakeOutline(image, Color.White, new Pen(currentColor, (float)((int)toolSizeUpDown.Value))); 
 				else
 					image = Belrevo.Lib.Utilities.ImageFilters.SetFgColor(image, currentColor, Color.White);
+				// Each filter returns a new bitmap, so the resized one is released.
+				resized.Dispose();
 				return image;
 			}
 		}
@@ -434,7 +437,11 @@ namespace Belrevo.Lib.Controls
 				pictureBox1.Height = 448;
 			else
 				pictureBox1.Height = finalImage.Height;
+			// The previous preview is released once it is replaced.
+			Image previous = pictureBox1.Image;
 			pictureBox1.Image = finalImage;
+			if (previous != null)
+				previous.Dispose();
 			this.Cursor = System.Windows.Forms.Cursors.Default;
 		}
 
