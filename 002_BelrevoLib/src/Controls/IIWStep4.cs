@@ -395,7 +395,8 @@ namespace Belrevo.Lib.Controls
 					if(toolSizeUpDown.Value == 1) 
 						image = Belrevo.Lib.Utilities.ImageFilters.MakeOutline(image, Color.White, currentColor); 
 					else
-						image = Belrevo.Lib.Utilities.ImageFilters.MakeOutline(image, Color.White, new Pen(currentColor, (float)((int)toolSizeUpDown.Value))); 
+						using (Pen pen = new Pen(currentColor, (float)((int)toolSizeUpDown.Value)))
+							image = Belrevo.Lib.Utilities.ImageFilters.MakeOutline(image, Color.White, pen); 
 				else
 					image = Belrevo.Lib.Utilities.ImageFilters.SetFgColor(image, currentColor, Color.White);
 				// Each filter returns a new bitmap, so the resized one is released.
