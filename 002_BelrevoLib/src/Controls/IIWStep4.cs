@@ -634,6 +634,10 @@ namespace Belrevo.Lib.Controls
 			// The bar shades from the chosen colour at the top to black at the bottom.
 			LinearGradientBrush gradient = new LinearGradientBrush(brightnessRectangle, topColor, Color.Black, LinearGradientMode.Vertical);
 			g.FillRectangle(gradient, brightnessRectangle);
+			g.Dispose();
+			gradient.Dispose();
+			if (panel2.BackgroundImage != null)
+				panel2.BackgroundImage.Dispose();
 			panel2.BackgroundImage = myBitmap;
 
 			// The chosen colour is read from the bar at brightnessPoint, so a lower point gives a
