@@ -679,6 +679,7 @@ namespace Belrevo.Lib.Controls
 				// The bitmap is cleared to the control colour first, so pixels outside the ellipse
 				// keep that colour. ResetColors relies on this to ignore clicks off the wheel.
 				g1.Clear(SystemColors.Control);
+				g1.Dispose();
 				using (Graphics g2 = Graphics.FromImage(colorWheel1)) 
 				{
 					g2.FillEllipse(pgb, 0, 0, colorWheelRectangle.Width, colorWheelRectangle.Height);
