@@ -254,7 +254,9 @@ namespace Belrevo.Lib.Controls {
 				this.backbutton.Enabled = true;
 				this.nextButton.Enabled = true;
 				// The file is read again each time this page is left, so returning to step 1 and
-				// choosing another file starts over.
+				// choosing another file starts over. The bitmap read the last time is released.
+				if (this.importImage != null)
+					this.importImage.Dispose();
 				this.importImage = (Bitmap)Image.FromFile(iiwStep11.ImageFileName);
 			
 				// Create a StencilObject out of this image
@@ -296,6 +298,9 @@ namespace Belrevo.Lib.Controls {
 		/// </summary>
 		private void finishButton_Click(object sender, System.EventArgs e) {
 			// Last step;
+			// A bitmap read by an earlier Next on step 1 is released before the result replaces it.
+			if (this.importImage != null)
+				this.importImage.Dispose();
 			if (stepIndex == 1) {
 				this.importImage = (Bitmap)Image.FromFile(iiwStep11.ImageFileName);
 				
