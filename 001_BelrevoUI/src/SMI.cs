@@ -1248,8 +1248,18 @@ namespace Belrevo.UI
 		private void OpenDocument(string filename)
 		{
 			// The document is added as current before CreateView reads
-			// ProjectObjects.CurrentDocument.
-			ProjectDocument doc = OpenSaveUtility.OpenPDO( filename ) ;
+			// ProjectObjects.CurrentDocument. A file that is missing or is no stencil is reported
+			// and nothing is opened.
+			ProjectDocument doc ;
+			try
+			{
+				doc = OpenSaveUtility.OpenPDO( filename ) ;
+			}
+			catch ( Exception )
+			{
+				MessageBox.Show(this, filename + " could not be opened as a stencil.  Please select a different file and try again.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+				return ;
+			}
 			GlobalApplicationSettings.ProjectObjects.Add( doc, true ) ;
 			toolsControl1.EnableButtons(true);
 			toolSettingsControl1.CurrentTool = toolsControl1.CurrentTool;

@@ -134,6 +134,9 @@ namespace Belrevo.Tests
 				{
 					GlobalApplicationSettings.AddRecentFile(saved.SaveFileName);
 					GlobalApplicationSettings.AddRecentFile(other);
+					// A recent stencil no longer there is reported, and the list is left as it was.
+					string message = TestProgram.MessageOf(() => TestProgram.LaunchPad(smi, lp => TestProgram.Call(lp, "recentLink_LinkClicked", TestProgram.Field(lp, "recentLink1"), null)));
+					Assert.StartsWith(other + " could not be opened", message);
 					TestProgram.LaunchPad(smi, lp => TestProgram.Call(lp, "recentLink_LinkClicked", TestProgram.Field(lp, "recentLink2"), null));
 
 					ProjectDocument doc = GlobalApplicationSettings.CurrentDocument;
