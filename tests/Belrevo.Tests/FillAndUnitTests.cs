@@ -25,6 +25,19 @@ namespace Belrevo.Tests
 			return b;
 		}
 
+		/// <summary>
+		/// An opaque white 20 x 20 image with a red line from (10, 0) down to (10, 14).
+		/// </summary>
+		private static Bitmap Opaque()
+		{
+			Bitmap b = new Bitmap(20, 20);
+			Graphics g = Graphics.FromImage(b);
+			g.Clear(Color.White);
+			g.DrawLine(Pens.Red, 10, 0, 10, 14);
+			g.Dispose();
+			return b;
+		}
+
 		[Fact]
 		public void FloodFillStaysInsideItsBounds()
 		{
@@ -38,6 +51,13 @@ namespace Belrevo.Tests
 			new FillRasterRenderingCommand(Color.Blue, new Point(9, 9), new Rectangle(0, 0, 20, 20), new Region(new Rectangle(6, 6, 4, 8))).Render(selected);
 			Assert.Equal(Color.Blue.ToArgb(), selected.GetPixel(9, 9).ToArgb());
 			Assert.Equal(0, selected.GetPixel(12, 9).A);
+
+			// On an opaque image the line stops the fill in the region, though the white joins
+			// around the line's end outside the region.
+			Bitmap opaque = Opaque();
+			new FillRasterRenderingCommand(Color.Blue, new Point(5, 5), new Rectangle(0, 0, 20, 20), new Region(new Rectangle(0, 0, 20, 10))).Render(opaque);
+			Assert.Equal(Color.Blue.ToArgb(), opaque.GetPixel(5, 5).ToArgb());
+			Assert.Equal(Color.White.ToArgb(), opaque.GetPixel(15, 5).ToArgb());
 
 			Bitmap outside = Ring();
 			new FillRasterRenderingCommand(Color.Blue, new Point(25, 3), new Rectangle(0, 0, 20, 20), null).Render(outside);
@@ -55,6 +75,11 @@ namespace Belrevo.Tests
 			new FillRasterRenderingCommand(new MaterialItem("stripes", tile, false, false), new Point(9, 9), new Rectangle(0, 0, 20, 20), null).Render(canvas);
 			Assert.Equal(Color.Green.ToArgb(), canvas.GetPixel(8, 9).ToArgb());
 			Assert.Equal(Color.Yellow.ToArgb(), canvas.GetPixel(9, 9).ToArgb());
+
+			Bitmap opaque = Opaque();
+			new FillRasterRenderingCommand(new MaterialItem("stripes", tile, false, false), new Point(5, 5), new Rectangle(0, 0, 20, 20), new Region(new Rectangle(0, 0, 20, 10))).Render(opaque);
+			Assert.Equal(Color.Yellow.ToArgb(), opaque.GetPixel(5, 5).ToArgb());
+			Assert.Equal(Color.White.ToArgb(), opaque.GetPixel(15, 5).ToArgb());
 		}
 
 		[Fact]

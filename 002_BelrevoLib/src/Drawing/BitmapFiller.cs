@@ -32,9 +32,10 @@ namespace Belrevo.Lib.Drawing
         }
 
         /// <summary>
-        /// Region-limited fill. Outside the region the copy is first painted black when c is
-        /// Color.White and white otherwise, and only pixels inside the region are written back. A
-        /// null region falls back to the rectangle-only overload.
+        /// Region-limited fill. Outside the region the copy is first painted black when the image
+        /// is white at pt and white otherwise, so the fill cannot run out of the region and back
+        /// in, and only pixels inside the region are written back. A null region falls back to the
+        /// rectangle-only overload.
         /// </summary>
         public static void FloodFill(Bitmap image, Point pt, Color c, Rectangle boundingRect, Region boundingRegion)
         {
@@ -48,11 +49,10 @@ namespace Belrevo.Lib.Drawing
                 // Excluding the region from the default infinite clip leaves everything outside
                 // the region as the clip area (libgdiplus cannot Xor a path into that clip).
                 g.SetClip(boundingRegion, CombineMode.Exclude);
-                // Color's == also compares known-colour identity, so a white built with
-                // Color.FromArgb is not equal to Color.White and gets a white background.
-                if (c == Color.White) g.Clear(Color.Black);
+                if (image.GetPixel(pt.X, pt.Y).ToArgb() == Color.White.ToArgb()) g.Clear(Color.Black);
                 else g.Clear(Color.White);
-                g.ResetClip();
+                // The image is drawn inside the region only, so the outside keeps that colour.
+                g.SetClip(boundingRegion, CombineMode.Replace);
 
                 g.DrawImage(image, boundingRect, 0, 0, boundingRect.Width, boundingRect.Height, GraphicsUnit.Pixel);
                 g.Dispose();
@@ -96,11 +96,11 @@ namespace Belrevo.Lib.Drawing
                 Bitmap b = new Bitmap(boundingRect.Width, boundingRect.Height);
                 Graphics g = Graphics.FromImage(b);
 
-                // Same outside-region preparation as the colour overload, always white whatever
-                // the material's pixels are.
+                // Same outside-region preparation as the colour overload.
                 g.SetClip(boundingRegion, CombineMode.Exclude);
-                g.Clear(Color.White);
-                g.ResetClip();
+                if (image.GetPixel(pt.X, pt.Y).ToArgb() == Color.White.ToArgb()) g.Clear(Color.Black);
+                else g.Clear(Color.White);
+                g.SetClip(boundingRegion, CombineMode.Replace);
 
                 g.DrawImage(image, boundingRect, 0, 0, boundingRect.Width, boundingRect.Height, GraphicsUnit.Pixel);
                 g.Dispose();
