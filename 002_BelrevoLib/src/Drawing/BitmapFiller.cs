@@ -29,6 +29,7 @@ namespace Belrevo.Lib.Drawing
             g = Graphics.FromImage(image);
             g.DrawImage(b, 0, 0);
             g.Dispose();
+            b.Dispose();
         }
 
         /// <summary>
@@ -66,6 +67,7 @@ namespace Belrevo.Lib.Drawing
                 g.DrawImage(b, 0, 0);
                 g.Dispose();
                 g = null;
+                b.Dispose();
             }
         }
 
@@ -85,6 +87,7 @@ namespace Belrevo.Lib.Drawing
             g = Graphics.FromImage(image);
             g.DrawImage(b, 0, 0);
             g.Dispose();
+            b.Dispose();
         }
 
         public static void FloodFill(Bitmap image, Point pt, MaterialItem material, Rectangle boundingRect, Region boundingRegion)
@@ -112,6 +115,7 @@ namespace Belrevo.Lib.Drawing
                 g.DrawImage(b, 0, 0);
                 g.Dispose();
                 g = null;
+                b.Dispose();
             }
         }
 
