@@ -18,14 +18,15 @@ namespace Belrevo.Tests
 	public class ImportTests
 	{
 		/// <summary>
-		/// An image of one colour with a black block, saved to a temporary file.
+		/// An image of one colour with black blocks, saved to a temporary file.
 		/// </summary>
-		private static string Write(int width, int height, Color color, Rectangle block, ImageFormat format)
+		private static string Write(int width, int height, Color color, Rectangle block, ImageFormat format, params Rectangle[] more)
 		{
 			Bitmap image = new Bitmap(width, height);
 			Graphics g = Graphics.FromImage(image);
 			g.Clear(color);
 			g.FillRectangle(Brushes.Black, block);
+			foreach (Rectangle r in more) g.FillRectangle(Brushes.Black, r);
 			g.Dispose();
 			string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + (format == ImageFormat.Png ? ".png" : ".jpg"));
 			image.Save(file, format);
@@ -115,6 +116,7 @@ namespace Belrevo.Tests
 			// A small black square in the top-left quarter: the crop keeps the left half, the flip
 			// moves the square to the bottom half.
 			string png = Write(80, 60, Color.White, new Rectangle(17, 12, 6, 6), ImageFormat.Png);
+			string gaps = Write(200, 448, Color.White, new Rectangle(20, 20, 30, 60), ImageFormat.Png, new Rectangle(53, 20, 30, 60), new Rectangle(20, 200, 60, 30), new Rectangle(20, 233, 60, 30));
 			TestProgram.Run(smi =>
 			{
 				ProjectDocument doc = TestProgram.NewStencil(smi, 100, 100).Document;
@@ -165,9 +167,29 @@ namespace Belrevo.Tests
 				Assert.Equal(0, layer.Canvas.GetPixel(50, 35).A);
 				Assert.Equal(0, layer.Canvas.GetPixel(25, 65).A);
 				Assert.Equal(0, layer.Canvas.GetPixel(75, 65).A);
+
+				// Step 3 blurs across and down alike: a 3 pixel gap between two bars comes out as
+				// wide whichever way it runs.
+				int across = 0, down = 0;
+				TestProgram.Answer<ImportImageDlg>(dlg =>
+				{
+					Choose(dlg, gaps, false);
+					Press(dlg, "nextButton");
+					Press(dlg, "nextButton");
+					Bitmap stencil = (Bitmap)((PictureBox)TestProgram.Field(Step(dlg, 3), "pictureBox1")).Image;
+					for (int i = 0; i < 23; i++)
+					{
+						if (stencil.GetPixel(40 + i, 50).R == 255) across++;
+						if (stencil.GetPixel(50, 220 + i).R == 255) down++;
+					}
+					Press(dlg, "cancelButton");
+				});
+				Import();
+				Assert.Equal(across, down);
 				TestProgram.Click(smi, "closeAllMenuItem");
 			});
 			File.Delete(png);
+			File.Delete(gaps);
 		}
 
 		[Fact]

@@ -216,7 +216,7 @@ namespace Belrevo.Lib.DataObjects
                         offset--;
                         weightIdx++;
                     }
-                    blurGreyScaleImageData[x, y] = (sum + (greyScaleImageData[x, y] * weights[weightIdx])) / weightTotal;
+                    blurGreyScaleImageData[x, y] = (sum + (blurGrayTempData[x, y] * weights[weightIdx])) / weightTotal;
                 }
             }
             // The averaged data is built from the blurred data, so a new blur always re-runs the
