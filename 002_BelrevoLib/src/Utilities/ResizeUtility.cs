@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 
@@ -65,7 +66,9 @@ namespace Belrevo.Lib.Utilities {
 					newHeight = image.Height/heightResize;
 				}
 
-				// Truncating to int can give 0 for a very thin image, and new Bitmap throws for 0.
+				// A very thin image keeps one pixel on its short side; new Bitmap throws for 0.
+				newWidth = Math.Max(newWidth, 1);
+				newHeight = Math.Max(newHeight, 1);
 				scaledImage = new Bitmap((int)newWidth, (int)newHeight);
 				Graphics graph = Graphics.FromImage(scaledImage);
 
@@ -111,6 +114,9 @@ namespace Belrevo.Lib.Utilities {
 				newHeight = image.Height/heightResize;
 			}
 
+			// A very thin image keeps one pixel on its short side; new Bitmap throws for 0.
+			newWidth = Math.Max(newWidth, 1);
+			newHeight = Math.Max(newHeight, 1);
 			scaledImage = new Bitmap((int)newWidth, (int)newHeight);
 			Graphics graph = Graphics.FromImage(scaledImage);
 
