@@ -31,6 +31,7 @@ namespace Belrevo.Lib.Utilities {
 				destRect,
 				srcRect,
 				System.Drawing.GraphicsUnit.Pixel);
+			graphicsHandle.Dispose();
 			return destinationImage;
 		}
 
@@ -73,6 +74,7 @@ namespace Belrevo.Lib.Utilities {
 				Graphics graph = Graphics.FromImage(scaledImage);
 
 				graph.DrawImage(image, 0, 0, (float)newWidth, (float)newHeight);
+				graph.Dispose();
 			}
 
 				//no resize necc
@@ -80,6 +82,7 @@ namespace Belrevo.Lib.Utilities {
 				scaledImage = new Bitmap(image.Width, image.Height);
 				Graphics graph = Graphics.FromImage(scaledImage);
 				graph.DrawImage(image, 0, 0, image.Width, image.Height);
+				graph.Dispose();
 			}
 
 			return scaledImage;
@@ -126,6 +129,7 @@ namespace Belrevo.Lib.Utilities {
 				graph.SmoothingMode = SmoothingMode.None;
 
 			graph.DrawImage(image, 0, 0, (float)newWidth, (float)newHeight);
+			graph.Dispose();
 
 			return scaledImage;
 
@@ -143,6 +147,7 @@ namespace Belrevo.Lib.Utilities {
 			Bitmap destinationImage = new Bitmap(cutRectangle.Width, cutRectangle.Height);
 			Graphics graph = Graphics.FromImage(destinationImage);
 			graph.DrawImage(source, new Rectangle(0, 0, destinationImage.Width, destinationImage.Height), cutRectangle, GraphicsUnit.Pixel);
+			graph.Dispose();
 			return destinationImage;
 		} // end CutImage
 
