@@ -118,6 +118,7 @@ namespace Belrevo.Lib.Drawing.Commands {
 				g.Dispose();
 				bg.Dispose();
 				drawnBitmap.Dispose();
+				clip.Dispose();
 			} else {
 				// Integer halves: a 101 pixel wide picture turns around x = 50, not 50.5.
 				int halfWidth = buffer.Width / 2;

@@ -24,6 +24,7 @@ namespace Belrevo.Lib.Drawing.Layers
 		public override void Dispose()
 		{
 			 base.Dispose();
+			 if (pushedCanvas != null) pushedCanvas.Dispose();
 		}
 
 		public override string ToXmlSubString(string param)
@@ -137,6 +138,7 @@ namespace Belrevo.Lib.Drawing.Layers
 				  // - 100) / 2 = 50. A new size larger than the layer gives a negative offset and
 				  // crops both edges.
 				  localBuffer.DrawImage(tCanvas, new Point((width - layerWidth) / 2, (height - layerHeight) / 2));
+				  tCanvas.Dispose();
 			 }
 			 else if (cmd is FillRasterRenderingCommand || cmd is MoveCanvasRenderingCommand || cmd is FlipMirrorRasterRenderingCommand || cmd is RecolorRasterCommand || cmd is MoveRasterSelectionCommand || cmd is RasterRotateRegionCommand || cmd is RasterResizeRegionCommand || cmd is RasterRecolorCommand)
 			 {
@@ -190,6 +192,7 @@ namespace Belrevo.Lib.Drawing.Layers
 						Bitmap tCanvas = new Bitmap(canvas, layerWidth, layerHeight);
 						SetupBuffersAndDevices();
 						localBuffer.DrawImage(tCanvas, new Point((width - layerWidth) / 2, (height - layerHeight) / 2));
+						tCanvas.Dispose();
 				  }
 				  else if (cmd is FillRasterRenderingCommand || cmd is MoveCanvasRenderingCommand || cmd is FlipMirrorRasterRenderingCommand || cmd is RecolorRasterCommand || cmd is MoveRasterSelectionCommand || cmd is RasterRotateRegionCommand || cmd is RasterResizeRegionCommand || cmd is RasterRecolorCommand)
 				  {
