@@ -129,6 +129,7 @@ namespace Belrevo.Tests
 			// moves the square to the bottom half.
 			string png = Write(80, 60, Color.White, new Rectangle(17, 12, 6, 6), ImageFormat.Png);
 			string gaps = Write(200, 448, Color.White, new Rectangle(20, 20, 30, 60), ImageFormat.Png, new Rectangle(53, 20, 30, 60), new Rectangle(20, 200, 60, 30), new Rectangle(20, 233, 60, 30));
+			string banner = Write(1000, 10, Color.White, new Rectangle(100, 2, 300, 6), ImageFormat.Png);
 			TestProgram.Run(smi =>
 			{
 				ProjectDocument doc = TestProgram.NewStencil(smi, 100, 100).Document;
@@ -198,10 +199,24 @@ namespace Belrevo.Tests
 				});
 				Import();
 				Assert.Equal(across, down);
+
+				// An image thinner than the blur's reach still stencils.
+				bool stencilled = false;
+				TestProgram.Answer<ImportImageDlg>(dlg =>
+				{
+					Choose(dlg, banner, false);
+					Press(dlg, "nextButton");
+					try { Press(dlg, "nextButton"); stencilled = Step(dlg, 3).Visible; }
+					catch (IndexOutOfRangeException) { }
+					Press(dlg, "cancelButton");
+				});
+				Import();
+				Assert.True(stencilled);
 				TestProgram.Click(smi, "closeAllMenuItem");
 			});
 			File.Delete(png);
 			File.Delete(gaps);
+			File.Delete(banner);
 		}
 
 		[Fact]

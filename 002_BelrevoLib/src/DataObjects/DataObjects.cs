@@ -188,9 +188,10 @@ namespace Belrevo.Lib.DataObjects
                     {
                         // Past the left edge the sample falls back to the pixel itself; past the
                         // right edge the offset becomes x - (Width - 1), which reaches back inside
-                        // the row. Example: Width 100, x 98 and offset 3 give column 97.
+                        // the row, at most to column 0 in a row shorter than the kernel. Example:
+                        // Width 100, x 98 and offset 3 give column 97.
                         lowOffset  = ((x - offset) < 0) ? 0 : offset;
-                        highOffset = (offset + x) >= Width ? x - (Width - 1) : offset;
+                        highOffset = (offset + x) >= Width ? Math.Max(x - (Width - 1), -x) : offset;
                         sum += (greyScaleImageData[x + highOffset, y] + greyScaleImageData[x - lowOffset, y]) * weights[weightIdx];
                         offset--;
                         weightIdx++;
@@ -211,7 +212,7 @@ namespace Belrevo.Lib.DataObjects
                     while (offset >= 0)
                     {
                         lowOffset  = ((y - offset) < 0) ? 0 : offset;
-                        highOffset = (offset + y) >= Height ? y - (Height - 1) : offset;
+                        highOffset = (offset + y) >= Height ? Math.Max(y - (Height - 1), -y) : offset;
                         sum += (blurGrayTempData[x, y + highOffset] + blurGrayTempData[x, y - lowOffset]) * weights[weightIdx];
                         offset--;
                         weightIdx++;
