@@ -20,6 +20,7 @@ namespace Belrevo.Tests
 			ProjectDocument doc = new ProjectDocument("Round Trip", 40, 30, ProjectMeasurementUnitType.PIXELS);
 			RasterLayer raster = (RasterLayer)doc.Layers[0];
 			raster.Canvas.SetPixel(3, 4, Color.Red);
+			raster.Name = "Sky & sea";
 
 			Bitmap tile = new Bitmap(4, 4);
 			tile.SetPixel(1, 1, Color.Blue);
@@ -36,7 +37,7 @@ namespace Belrevo.Tests
 			Assert.Equal(40, back.Width);
 			Assert.Equal(30, back.Height);
 			Assert.Equal(2, back.Layers.Count);
-			Assert.Equal("Layer 1", back.Layers[0].Name);
+			Assert.Equal("Sky & sea", back.Layers[0].Name);
 			Assert.Equal(Color.Red.ToArgb(), back.Layers[0].Canvas.GetPixel(3, 4).ToArgb());
 			VectorLayer shape = (VectorLayer)back.Layers[1];
 			Assert.Equal("Shape <1> & more", shape.Name);
