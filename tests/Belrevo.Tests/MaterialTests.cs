@@ -149,12 +149,13 @@ namespace Belrevo.Tests
 		}
 
 		[Fact]
-		public void BackgroundPickerReopenedAfterACancelledLayoutShowsThePreviousOne()
+		public void BackgroundPickerRestoresThePreviousChoiceOnlyOnOpening()
 		{
 			TestProgram.Run(smi =>
 			{
 				TestProgram.NewStencil(smi, 40, 40);
 				MaterialItem material = NewMaterial();
+				MaterialItem second = NewMaterial();
 				GlobalApplicationSettings.ToolControl.CurrentTool = ToolType.PREVIEW;
 				PickBackground(material, false, false);
 				TestProgram.Answer<MaterialPicker>(dlg =>
@@ -171,23 +172,8 @@ namespace Belrevo.Tests
 					TestProgram.Call(dlg, "okButton_Click", dlg, EventArgs.Empty);
 				});
 				TestProgram.Call(swatches, "bgPanel_Click", swatches, EventArgs.Empty);
-
 				Assert.Equal(material.Id, GlobalApplicationSettings.BgPreviewMat.Id);
-				Edit();
-				TestProgram.Click(smi, "closeAllMenuItem");
-			});
-		}
 
-		[Fact]
-		public void BackgroundPickerKeepsTheChoiceWhenItIsActivatedAgain()
-		{
-			TestProgram.Run(smi =>
-			{
-				TestProgram.NewStencil(smi, 40, 40);
-				MaterialItem first = NewMaterial();
-				MaterialItem second = NewMaterial();
-				GlobalApplicationSettings.ToolControl.CurrentTool = ToolType.PREVIEW;
-				PickBackground(first, false, false);
 				TestProgram.Answer<MaterialPicker>(dlg =>
 				{
 					// Activated on opening, and again when an error box over it closes.
@@ -197,9 +183,7 @@ namespace Belrevo.Tests
 					((RadioButton)TestProgram.Field(dlg, "stretchedRadioButton")).Checked = true;
 					TestProgram.Call(dlg, "okButton_Click", dlg, EventArgs.Empty);
 				});
-				object swatches = Swatches();
 				TestProgram.Call(swatches, "bgPanel_Click", swatches, EventArgs.Empty);
-
 				Assert.Equal(MaterialItem.BuildTestId(second.Name, false, true), GlobalApplicationSettings.BgPreviewMat.Id);
 				Edit();
 				TestProgram.Click(smi, "closeAllMenuItem");

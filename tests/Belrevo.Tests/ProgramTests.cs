@@ -269,12 +269,26 @@ namespace Belrevo.Tests
 		}
 
 		[Fact]
-		public void CanvasSizePastThreeTimesKeepsTheOffsetInRange()
+		public void CanvasSizeKeepsTheOffsetInRangeAndChecksTheBoxStillBeingTyped()
 		{
 			TestProgram.Run(smi =>
 			{
 				ProjectDocument doc = TestProgram.NewStencil(smi, 40, 30).Document;
 				Block(doc.Layers[0], Color.Red, 0, 0, 2, 2);
+				System.Collections.ArrayList messages = null;
+				TestProgram.Answer<CanvasSizeDlg>(dlg =>
+				{
+					// OK is pressed, as Enter presses it, with the focus still in the width box.
+					TextBox width = (TextBox)TestProgram.Field(dlg, "width");
+					dlg.ActiveControl = width;
+					width.Text = "ten";
+					messages = TestProgram.Messages(dlg, () => ((Button)TestProgram.Field(dlg, "okButton")).PerformClick());
+					dlg.DialogResult = DialogResult.Cancel;
+				});
+				TestProgram.Click(smi, "canvasSizeMenuItem");
+				Assert.Equal(new[] { "Invalid Data Entered.  Please Re-enter." }, messages.ToArray());
+				Assert.Equal(new Size(40, 30), new Size(doc.Width, doc.Height));
+
 				Point grown = Point.Empty, centred = Point.Empty;
 				TestProgram.Answer<CanvasSizeDlg>(dlg =>
 				{
@@ -294,30 +308,6 @@ namespace Belrevo.Tests
 				Assert.Equal(new Point(40, 30), centred);
 				Assert.Equal(new Size(130, 98), new Size(doc.Width, doc.Height));
 				Assert.Equal(Color.Red.ToArgb(), doc.Layers[0].Canvas.GetPixel(40, 30).ToArgb());
-				TestProgram.CloseAll(smi);
-			});
-		}
-
-		[Fact]
-		public void CanvasSizeOkChecksTheBoxStillBeingTyped()
-		{
-			TestProgram.Run(smi =>
-			{
-				ProjectDocument doc = TestProgram.NewStencil(smi, 40, 30).Document;
-				System.Collections.ArrayList messages = null;
-				TestProgram.Answer<CanvasSizeDlg>(dlg =>
-				{
-					// OK is pressed, as Enter presses it, with the focus still in the width box.
-					TextBox width = (TextBox)TestProgram.Field(dlg, "width");
-					dlg.ActiveControl = width;
-					width.Text = "ten";
-					messages = TestProgram.Messages(dlg, () => ((Button)TestProgram.Field(dlg, "okButton")).PerformClick());
-					dlg.DialogResult = DialogResult.Cancel;
-				});
-				TestProgram.Click(smi, "canvasSizeMenuItem");
-
-				Assert.Equal(new[] { "Invalid Data Entered.  Please Re-enter." }, messages.ToArray());
-				Assert.Equal(new Size(40, 30), new Size(doc.Width, doc.Height));
 				TestProgram.CloseAll(smi);
 			});
 		}
