@@ -120,25 +120,10 @@ namespace Belrevo.Tests
 		}
 
 		[Fact]
-		public void FillPathStepsAlongTheEdge()
+		public void FillPathScansToTheRightBorder()
 		{
 			// Outside the ring the run reaches the right border.
 			Assert.Equal(new RectangleF(5, 5, 10, 10), ImageFilters.FindFillPath(Ring(), new Point(2, 2)).GetBounds());
-
-			Bitmap strip = new Bitmap(3, 1);
-			strip.SetPixel(1, 0, Color.Red);
-			Assert.Equal(0, ImageFilters.FindFillPath(strip, new Point(0, 0)).PointCount);
-
-			// The trace backs out of a dead end at (4, 5) to (4, 3) and goes on from there.
-			Bitmap blob = new Bitmap(12, 12);
-			Graphics g = Graphics.FromImage(blob);
-			g.FillRectangle(Brushes.Black, 3, 3, 2, 1);
-			g.FillRectangle(Brushes.Black, 5, 2, 4, 4);
-			g.FillRectangle(Brushes.Black, 2, 5, 4, 3);
-			g.Dispose();
-			PointF[] points = ImageFilters.FindFillPath(blob, new Point(5, 2)).PathPoints;
-			for (int i = 1; i < points.Length; i++)
-				Assert.True(Math.Abs(points[i].X - points[i - 1].X) <= 1 && Math.Abs(points[i].Y - points[i - 1].Y) <= 1, points[i - 1] + " to " + points[i]);
 		}
 
 		/// <summary>

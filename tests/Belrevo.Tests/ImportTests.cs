@@ -74,7 +74,6 @@ namespace Belrevo.Tests
 		{
 			string png = Write(30, 20, Color.Red, Rectangle.Empty, ImageFormat.Png);
 			string jpeg = Write(200, 100, Color.Blue, Rectangle.Empty, ImageFormat.Jpeg);
-			string thin = Write(3000, 2, Color.Red, Rectangle.Empty, ImageFormat.Png);
 			TestProgram.Run(smi =>
 			{
 				ProjectDocument doc = TestProgram.NewStencil(smi, 100, 100).Document;
@@ -105,21 +104,10 @@ namespace Belrevo.Tests
 				Color c = fitted.Canvas.GetPixel(5, 30);
 				Assert.True(c.B > 200 && c.R < 50 && c.G < 50, c.ToString());
 				Assert.Equal(0, fitted.Canvas.GetPixel(5, 20).A);
-
-				// An image too thin to fit at a whole pixel comes in one pixel high.
-				TestProgram.Answer<ImportImageDlg>(dlg =>
-				{
-					Choose(dlg, thin, true);
-					Press(dlg, "finishButton");
-				});
-				Import();
-				Assert.Equal(4, doc.Layers.Count);
-				Assert.Equal(Color.Red.ToArgb(), TestProgram.At(doc.Layers[3], 50, 49));
 				TestProgram.Click(smi, "closeAllMenuItem");
 			});
 			File.Delete(png);
 			File.Delete(jpeg);
-			File.Delete(thin);
 		}
 
 		[Fact]

@@ -55,7 +55,6 @@ namespace Belrevo.Tests
 			string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".cyt");
 			File.WriteAllText(file, "not a stencil");
 			Assert.ThrowsAny<Exception>(() => OpenSaveUtility.OpenPDO(file));
-			File.WriteAllText(file, "still not a stencil");
 			File.Delete(file);
 		}
 	}
