@@ -200,7 +200,7 @@ namespace Belrevo.Lib.Controls
 				((RasterLayer)currentLayer).StartPreviewModify();
 
 				sandwich = new LayerSandwich(doc, currentLayer);
-				cursor = new PenCursor(p, GlobalApplicationSettings.CurrentBrush, GlobalApplicationSettings.PenSize, (selectRegion == null ? null : (Region)selectRegion.Clone()));
+				cursor = new PenCursor(p, GlobalApplicationSettings.CurrentBrush, GlobalApplicationSettings.PenSize, (selectRegion == null ? null : selectRegion.Clone()));
 				mouseDown = true;
 			}
 			else if(stage == 1 && cursor is PenCursor)	// Drag
@@ -247,7 +247,7 @@ namespace Belrevo.Lib.Controls
 				if(currentLayer.Canvas.GetBounds(ref unit).Contains(p) == false) return;
 
 				sandwich = new LayerSandwich(doc, currentLayer);
-				cursor = new EraserCursor(p, GlobalApplicationSettings.EraserHeadType, GlobalApplicationSettings.EraserHeadSize, (selectRegion == null ? null : (Region)selectRegion.Clone()));
+				cursor = new EraserCursor(p, GlobalApplicationSettings.EraserHeadType, GlobalApplicationSettings.EraserHeadSize, (selectRegion == null ? null : selectRegion.Clone()));
 				mouseDown = true;
 			}
 			else if(stage == 1 && cursor is EraserCursor)	// Drag
@@ -295,7 +295,7 @@ namespace Belrevo.Lib.Controls
 
 				// A vector layer has no clip, so only a shape drawn into a raster layer is kept
 				// inside the selection.
-				Region clip = (asLayer || selectRegion == null) ? null : (Region)selectRegion.Clone();
+				Region clip = (asLayer || selectRegion == null) ? null : selectRegion.Clone();
 				cursor = new ShapeCursor(GlobalApplicationSettings.DrawingShape, p, GlobalApplicationSettings.CurrentBrush, GlobalApplicationSettings.DrawingShapePenSize, GlobalApplicationSettings.DrawingShapeFill, clip);
 			}
 			else if(stage == 1 && cursor is ShapeCursor)	// Drag
@@ -368,10 +368,10 @@ namespace Belrevo.Lib.Controls
 					// empty. The canvas is kept as it is now and put back before the real command
 					// moves them.
 					pendingMoveImg = layer.CopyData(selectRegion);
-					moveInSelectionHomeRegion = (Region)selectRegion.Clone();
+					moveInSelectionHomeRegion = selectRegion.Clone();
 
 					layer.StartPreviewModify();
-					DeleteRegionRenderingCommand lift = new DeleteRegionRenderingCommand((Region)selectRegion.Clone());
+					DeleteRegionRenderingCommand lift = new DeleteRegionRenderingCommand(selectRegion.Clone());
 					layer.RenderPreviewModifyCommand(lift);
 					lift.Dispose();
 

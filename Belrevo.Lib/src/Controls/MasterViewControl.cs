@@ -1243,9 +1243,9 @@ namespace Belrevo.Lib.Controls
 				else					// Raster
 				{					
 					if(GlobalApplicationSettings.CurrentBrush.IsMaterial)
-						cmd = new FillRasterRenderingCommand(GlobalApplicationSettings.CurrentBrush.Material, p, new Rectangle(0,0,doc.Width,doc.Height), (selectRegion == null ? null : (Region)selectRegion.Clone()));
+						cmd = new FillRasterRenderingCommand(GlobalApplicationSettings.CurrentBrush.Material, p, new Rectangle(0,0,doc.Width,doc.Height), (selectRegion == null ? null : selectRegion.Clone()));
 					else
-						cmd = new FillRasterRenderingCommand(GlobalApplicationSettings.ColorWheelControl.CurrentColor, p, new Rectangle(0,0,doc.Width,doc.Height), (selectRegion == null ? null : (Region)selectRegion.Clone()));
+						cmd = new FillRasterRenderingCommand(GlobalApplicationSettings.ColorWheelControl.CurrentColor, p, new Rectangle(0,0,doc.Width,doc.Height), (selectRegion == null ? null : selectRegion.Clone()));
 				}
 
 				currentLayer.AddRenderingCommand(cmd);
@@ -1821,7 +1821,7 @@ namespace Belrevo.Lib.Controls
 			
 			if(selectRegion != null && currentLayer.Visible && currentLayer is RasterLayer)
 			{
-				DeleteRegionRenderingCommand cmd = new DeleteRegionRenderingCommand((Region)selectRegion.Clone());
+				DeleteRegionRenderingCommand cmd = new DeleteRegionRenderingCommand(selectRegion.Clone());
 				currentLayer.AddRenderingCommand(cmd);
 				doc.History.Add(cmd);
 			}
@@ -1860,7 +1860,7 @@ namespace Belrevo.Lib.Controls
 				}
 				else
 				{
-					DeleteRegionRenderingCommand cmdB = new DeleteRegionRenderingCommand((Region)selectRegion.Clone());
+					DeleteRegionRenderingCommand cmdB = new DeleteRegionRenderingCommand(selectRegion.Clone());
 					b = ((RasterLayer)currentLayer).CutData(cmdB);
 					doc.History.Add(cmdB);
 				}
@@ -2052,7 +2052,7 @@ namespace Belrevo.Lib.Controls
 
 				// The command takes copies of both the old and the new region, so this control can
 				// keep disposing and replacing its own.
-				FlipMirrorRasterRenderingCommand cmd = new FlipMirrorRasterRenderingCommand((Region)selectRegion.Clone(), (Region)newRegion.Clone(), ModifyActionType.FLIP);
+				FlipMirrorRasterRenderingCommand cmd = new FlipMirrorRasterRenderingCommand(selectRegion.Clone(), newRegion.Clone(), ModifyActionType.FLIP);
 
 				((RasterLayer)currentLayer).AddRenderingCommand(cmd);
 				doc.History.Add(cmd);
@@ -2092,7 +2092,7 @@ namespace Belrevo.Lib.Controls
 				selectPath = newPath;
 				Region newRegion = new Region(selectPath);
 
-				FlipMirrorRasterRenderingCommand cmd = new FlipMirrorRasterRenderingCommand((Region)selectRegion.Clone(), (Region)newRegion.Clone(), ModifyActionType.MIRROR);
+				FlipMirrorRasterRenderingCommand cmd = new FlipMirrorRasterRenderingCommand(selectRegion.Clone(), newRegion.Clone(), ModifyActionType.MIRROR);
 
 				((RasterLayer)currentLayer).AddRenderingCommand(cmd);
 				doc.History.Add(cmd);
@@ -2126,7 +2126,7 @@ namespace Belrevo.Lib.Controls
 
 			// The selected pixels become a new layer placed at the selection's top-left corner.
 			// The selection is then cleared.
-			Bitmap data = ((RasterLayer)currentLayer).CopyData((Region)selectRegion.Clone());
+			Bitmap data = ((RasterLayer)currentLayer).CopyData(selectRegion.Clone());
 
 			RasterLayer pLay = new RasterLayer(doc.Width, doc.Height, "Promoted Layer", 0, true, new Point((int)selectPath.GetBounds().Location.X, (int)selectPath.GetBounds().Location.Y), data);
 
