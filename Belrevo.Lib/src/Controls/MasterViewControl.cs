@@ -1314,8 +1314,8 @@ namespace Belrevo.Lib.Controls
 					p = TranslateViewPointToDocPoint(e.X, e.Y);
 					// The paste lands centred on the click, so half the image size is taken off in
 					// document units.
-					p.X -= (int)(pendingPasteImg.Width/2);
-					p.Y -= (int)(pendingPasteImg.Height/2);
+					p.X -= pendingPasteImg.Width/2;
+					p.Y -= pendingPasteImg.Height/2;
 
 					ImageRenderingCommand cmd = new ImageRenderingCommand(pendingPasteImg, new Point(p.X, p.Y));
 
