@@ -1940,7 +1940,7 @@ namespace Belrevo.Lib.Controls
 			{
 				Bitmap pasteImg = (Bitmap) data.GetData( typeof(Bitmap) );
 
-				if(type == 0)	// in selection move
+				if(type == PasteToType.Selection)	// in selection move
 				{
 					int x = (doc.Width - pasteImg.Width)/2;
 					int y = (doc.Height - pasteImg.Height)/2;
@@ -1953,7 +1953,7 @@ namespace Belrevo.Lib.Controls
 				
 					pendingPasteImg = (Bitmap)pasteImg.Clone();
 				}
-				else if(type == 1)	// in new layer
+				else if(type == PasteToType.NewLayer)	// in new layer
 				{
 					int pX = (doc.Width - pasteImg.Width)/2;
 					int pY = (doc.Height - pasteImg.Height)/2;
