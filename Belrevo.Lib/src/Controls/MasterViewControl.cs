@@ -608,7 +608,7 @@ namespace Belrevo.Lib.Controls
 						// Points whose type bits equal 3 (Bezier) are drawn as circles for the two
 						// control points of each segment and as a square for the end point. The
 						// counter cycles 0,1,2.
-						if((types[i] & 3) == 3)
+						if((types[i] & (byte)PathPointType.Bezier) == (byte)PathPointType.Bezier)
 						{
 							if(linePairCounter < 2)
 							{
