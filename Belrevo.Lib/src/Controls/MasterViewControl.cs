@@ -1452,14 +1452,12 @@ namespace Belrevo.Lib.Controls
 		#region View/buffer translations
 		private Rectangle TranslateRectToZoomRect(Rectangle rect)
 		{
-			Rectangle r = new Rectangle((int)(rect.X * zoomRatio), (int)(rect.Y * zoomRatio), (int)(rect.Width * zoomRatio), (int)(rect.Height * zoomRatio));
-			return r;
+			return new Rectangle((int)(rect.X * zoomRatio), (int)(rect.Y * zoomRatio), (int)(rect.Width * zoomRatio), (int)(rect.Height * zoomRatio));
 		}
 
 		protected Size CalcViewSize()
 		{
-			Size s = new Size((int)(doc.Width * zoomRatio), (int)(doc.Height * zoomRatio));
-			return s;
+			return new Size((int)(doc.Width * zoomRatio), (int)(doc.Height * zoomRatio));
 		}
 
 		/// <summary>
@@ -1617,8 +1615,7 @@ namespace Belrevo.Lib.Controls
 		{
 			// One is added to each size so truncating the fractional bounds never cuts off the
 			// last partial pixel.
-			Rectangle r = new Rectangle((int)rect.X, (int)rect.Y, (int)rect.Width + 1, (int)rect.Height + 1);
-			return r;
+			return new Rectangle((int)rect.X, (int)rect.Y, (int)rect.Width + 1, (int)rect.Height + 1);
 		}
 
 		/// <summary>
