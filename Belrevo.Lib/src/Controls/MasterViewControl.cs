@@ -633,11 +633,11 @@ namespace Belrevo.Lib.Controls
 					}
 				}
 
-				RectangleF insetBounds = ((VectorLayer)currentLayer).CurrentPath.GetBounds();
+				RectangleF paddedBounds = ((VectorLayer)currentLayer).CurrentPath.GetBounds();
 				// Handles sit 15 document units outside the shape bounds so they do not cover its
 				// markers.
-				insetBounds.Inflate(15, 15);
-				Rectangle bounds = TranslateBufferRectToViewRect(Rectangle.Truncate(insetBounds));
+				paddedBounds.Inflate(15, 15);
+				Rectangle bounds = TranslateBufferRectToViewRect(Rectangle.Truncate(paddedBounds));
 				for(int i = 0; i < 8; i++)
 				{					
 					Rectangle rect = ShapeBuilder.GetRectFromRectIdx(bounds, i, 6, 6);
