@@ -16,7 +16,7 @@ namespace Belrevo.Lib.DataObjects
 		//
 		private Bitmap bitmap					= null;
 		private BitmapData bitmapData			= null;
-		private int width;
+		private int stride;
 
 		//The unsafe Byte* equivalent to using IntPtr with Marshal
 		private unsafe byte* pBase				= null;
@@ -85,8 +85,8 @@ namespace Belrevo.Lib.DataObjects
 
 			//Figure out the number of bytes in a row
 			//This is rounded up to be a multiple of 4 bytes, since a scan line in an image must always be a multiple of 4 bytes in length.
-			width = (int)boundsF.Width * sizeof(PixelData);
-			if (width % 4 != 0) width = 4 * (width / 4 + 1);
+			stride = (int)boundsF.Width * sizeof(PixelData);
+			if (stride % 4 != 0) stride = 4 * (stride / 4 + 1);
 
 			//Lock the bitmap
 			bitmapData = bitmap.LockBits(bounds, ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
@@ -100,7 +100,7 @@ namespace Belrevo.Lib.DataObjects
 		/// </summary>
 		public unsafe PixelData* PixelAt(int x, int y)
 		{
-			return (PixelData*)(pBase + y * width + x * sizeof(PixelData));
+			return (PixelData*)(pBase + y * stride + x * sizeof(PixelData));
 		}
 
 		public unsafe void UnlockBitmap()
@@ -190,7 +190,7 @@ namespace Belrevo.Lib.DataObjects
 		{
 			LockBitmap();
 			pixelsChecked = area;
-			Fill(pBase, width, bitmap.Size, pt, c);
+			Fill(pBase, stride, bitmap.Size, pt, c);
 			UnlockBitmap();
 		}
 
