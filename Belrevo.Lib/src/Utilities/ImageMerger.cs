@@ -78,12 +78,12 @@ namespace Belrevo.Lib.Utilities
 		}
 
 		/// <summary>
-		/// width here is the row stride in bytes, not the pixel width; for x 3, y 2 and stride 40
+		/// stride here is the row stride in bytes, not the pixel width; for x 3, y 2 and stride 40
 		/// the offset is 2*40 + 3*4 = 92.
 		/// </summary>
-		public static unsafe PixelData* PixelAt(byte* pBase, int x, int y, int width)
+		public static unsafe PixelData* PixelAt(byte* pBase, int x, int y, int stride)
 		{
-			return (PixelData*)(pBase + y * width + x * Marshal.SizeOf(new PixelData()));
+			return (PixelData*)(pBase + y * stride + x * Marshal.SizeOf(new PixelData()));
 		}
 	}
 } // end namespace

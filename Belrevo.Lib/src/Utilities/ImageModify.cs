@@ -12,12 +12,12 @@ namespace Belrevo.Lib.Utilities
 		}
 
         /// <summary>
-        /// width is the row stride in bytes; the offset is y*stride + x*4, so x 1, y 1 with stride
+        /// stride is the row stride in bytes; the offset is y*stride + x*4, so x 1, y 1 with stride
         /// 8 gives 12.
         /// </summary>
-        public static unsafe PixelData* PixelAt(byte* pBase, int x, int y, int width)
+        public static unsafe PixelData* PixelAt(byte* pBase, int x, int y, int stride)
         {
-            return (PixelData*) (pBase + y*width + x*Marshal.SizeOf(new PixelData()));
+            return (PixelData*) (pBase + y*stride + x*Marshal.SizeOf(new PixelData()));
         }
 	}
 } // end namespace
