@@ -449,10 +449,10 @@ namespace Belrevo.Lib.Drawing
         /// </summary>
         private static int BGRA(byte B, byte G, byte R, byte A) => (B + (G << 8) + (R << 16) + (A << 24));
 
-        private unsafe static DataObjects.PixelData* PixelAt(byte* pBase, int width, int x, int y)
+        private unsafe static DataObjects.PixelData* PixelAt(byte* pBase, int stride, int x, int y)
         {
-            // width here is the row length in bytes, not in pixels.
-            DataObjects.PixelData* p = (DataObjects.PixelData*)(((byte*)pBase) + y * width + x * sizeof(DataObjects.PixelData));
+            // stride here is the row length in bytes, not in pixels.
+            DataObjects.PixelData* p = (DataObjects.PixelData*)(((byte*)pBase) + y * stride + x * sizeof(DataObjects.PixelData));
             return p;
         }
 
