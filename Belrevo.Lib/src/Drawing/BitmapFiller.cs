@@ -452,8 +452,7 @@ namespace Belrevo.Lib.Drawing
         private unsafe static DataObjects.PixelData* PixelAt(byte* pBase, int stride, int x, int y)
         {
             // stride here is the row length in bytes, not in pixels.
-            DataObjects.PixelData* p = (DataObjects.PixelData*)(((byte*)pBase) + y * stride + x * sizeof(DataObjects.PixelData));
-            return p;
+            return (DataObjects.PixelData*)(pBase + y * stride + x * sizeof(DataObjects.PixelData));
         }
 
         private unsafe static bool CheckPixel(byte* px, byte* startcolor)
