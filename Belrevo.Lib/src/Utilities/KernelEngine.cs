@@ -109,14 +109,14 @@ namespace Belrevo.Lib.Utilities
 			//max x and y
 			int maxX = width - 1;
 			int maxY = height - 1;
-			int avg = 0;
-			int cnt = 0;
+			int sum = 0;
+			int coef = 0;
 			for(int x = 0; x < width; x++)
 			{
 				for(int y = 0; y < height; y++)
 				{
-					avg = 0;
-					cnt = 0;
+					sum = 0;
+					coef = 0;
 
 					for(int i = -radius, m = 0; i <= radius; i++, m++)
 					{
@@ -134,18 +134,18 @@ namespace Belrevo.Lib.Utilities
 								continue;
 							}
 
-							avg += srcData[x + i, y + k] * prototype[m, n];
-							cnt += prototype[m, n];
+							sum += srcData[x + i, y + k] * prototype[m, n];
+							coef += prototype[m, n];
 						}
 					}
 
 
 					//set it
 					if(useCoef) 
-						destData[x, y] = avg / cnt;
+						destData[x, y] = sum / coef;
 						
 					else
-						destData[x, y] = avg;
+						destData[x, y] = sum;
 				}
 			}
 
@@ -161,8 +161,8 @@ namespace Belrevo.Lib.Utilities
 			//max x and y
 			int maxX = width - 1;
 			int maxY = height - 1;
-			int avg = 0;
-			int cnt = 0;
+			int sum = 0;
+			int coef = 0;
 			int x = 0;
 			int y = 0;
 
@@ -170,8 +170,8 @@ namespace Belrevo.Lib.Utilities
 			{
 				for(y = 0; y < height; y++)
 				{
-					avg = 0;
-					cnt = 0;
+					sum = 0;
+					coef = 0;
 					//calc horizontal average
 					for(int i = -radius, n = 0; i <= radius; i++, n++)
 					{
@@ -181,8 +181,8 @@ namespace Belrevo.Lib.Utilities
 							continue;
 						}
 
-						avg += srcData[x + i, y] * prototype[n];
-						cnt += prototype[n];
+						sum += srcData[x + i, y] * prototype[n];
+						coef += prototype[n];
 					}
 
 					//calc vertical average
@@ -194,13 +194,13 @@ namespace Belrevo.Lib.Utilities
 							continue;
 						}
 
-						avg += srcData[x, y + k] * prototype[m];
-						cnt += prototype[m];
+						sum += srcData[x, y + k] * prototype[m];
+						coef += prototype[m];
 					}
 
 
 					//set it
-					destData[x, y] = avg / cnt;
+					destData[x, y] = sum / coef;
 				}
 			}
 		}
