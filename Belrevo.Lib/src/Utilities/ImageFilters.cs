@@ -689,7 +689,7 @@ namespace Belrevo.Lib.Utilities
 				{
 					// Values in imageData must lie in 0..255, because they index the 256-entry
 					// table.
-					imageData[x,y] = hist[(int)imageData[x,y]];
+					imageData[x,y] = hist[imageData[x,y]];
 				}
 			}
 		}
@@ -1183,7 +1183,7 @@ namespace Belrevo.Lib.Utilities
 			SolidBrush br = new SolidBrush(Color.Black);
 			// Dots are 5 pixels across and centred on each pixel marked 3.
 			float xdim = 5.0f;
-			float xdimHalf = (float)xdim / 2.0f;
+			float xdimHalf = xdim / 2.0f;
 
 			gfx.SmoothingMode = SmoothingMode.HighQuality;
 			for (int x = 0; x < width; x++)

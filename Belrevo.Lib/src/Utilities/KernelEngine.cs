@@ -381,7 +381,7 @@ namespace Belrevo.Lib.Utilities
 					sum = Math.Max(sum, min);			
 					sum = Math.Min(sum, max);
 
-					data[x, y] = (int)sum;
+					data[x, y] = sum;
 				} // end for y
 			} // end for x
 		} // end run3x3kernel	
