@@ -185,7 +185,7 @@ namespace Belrevo.Lib.Utilities {
 
 				//close shit up
 				s.Finish();
-				((ZipOutputStream)s).Close();
+				s.Close();
 				doc.Dirty = false;
 			}
 			catch(Exception e) {
