@@ -92,8 +92,7 @@ namespace Belrevo.Lib.DataObjects
                 double y1 = pt1.Y;
                 double x2 = pt2.X;
                 double y2 = pt2.Y;
-                int x = (int)((m1 * x1 - m2 * x2 + y2 - y1) / (m1 - m2));
-                return x;
+                return (int)((m1 * x1 - m2 * x2 + y2 - y1) / (m1 - m2));
             }
         }
         public static int CalcOffset(int cord1, int cord2, int divisor)
@@ -109,10 +108,9 @@ namespace Belrevo.Lib.DataObjects
 
         public static Point CalcOffset(Point pt1, int dx, int dy)
         {
-            Point pt3 = new Point(
+            return new Point(
                 CalcOffset(pt1.X, dx),
                 CalcOffset(pt1.Y, dy));
-            return pt3;
         }
         /// <summary>
         /// The result is centred on pt1 and lies across pt1-pt2. Each end is d2 from pt1, so it is
@@ -147,9 +145,7 @@ namespace Belrevo.Lib.DataObjects
 
             Point pt4 = new Point(x, y);
 
-            Line line = new Line(pt3, pt4);
-
-            return line;
+            return new Line(pt3, pt4);
         }
         public static double CalcDistanceRatio(double d1, double d2)
         {
