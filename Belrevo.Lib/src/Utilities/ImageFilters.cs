@@ -703,7 +703,7 @@ namespace Belrevo.Lib.Utilities
 			// Iterative threshold: start at 128, average the two class means and repeat until the
 			// value stops changing or about a hundred rounds have passed.
 			long from, to, mean;
-			long done = 0;
+			long rounds = 0;
 			double fm, tm;
 			int[] hist = new int[256];
 			hist[0] = histogram[0];
@@ -734,7 +734,7 @@ namespace Belrevo.Lib.Utilities
 
 				// For example, means of 40 and 100 give a next threshold of 70.
 				mean = (int)((fm + tm) / 2);
-				if (done++ > 100)
+				if (rounds++ > 100)
 					break;
 			} while (mean != from);
 
