@@ -486,16 +486,16 @@ namespace Belrevo.Lib.Controls
 					// The height follows the image's aspect. For example, a 200 × 100 image gives
 					// a ratio of 0.5, so a width of 300 gives a height of 150.
 					double ratio = (double)so.Step4Image.Height / (double)so.Step4Image.Width;
-					int rash = 0;
+					int ratioHeight = 0;
 					if(MeasurementUnit == ProjectMeasurementUnitType.PIXELS)
-						rash = (int)Math.Round(double.Parse(this.width.Text) * ratio);
+						ratioHeight = (int)Math.Round(double.Parse(this.width.Text) * ratio);
 					else
-						rash = MetricConverter.ConvertValueToPixels(double.Parse(this.width.Text) * ratio, this.unitType);
+						ratioHeight = MetricConverter.ConvertValueToPixels(double.Parse(this.width.Text) * ratio, this.unitType);
 					int mw = GlobalApplicationSettings.CurrentDocument.Width;
 					int mh = GlobalApplicationSettings.CurrentDocument.Height;
 					// The ratio-derived pair is passed through the document's width and height
 					// limits before both boxes are updated.
-					Size sizes = MetricConverter.ValidateSizesInPixels(Width, rash, mw, mh);
+					Size sizes = MetricConverter.ValidateSizesInPixels(Width, ratioHeight, mw, mh);
 					Width = sizes.Width;
 					Height = sizes.Height;
 				}
@@ -518,24 +518,24 @@ namespace Belrevo.Lib.Controls
 			}
 			else
 			{
-				double tw = double.Parse(height.Text);
-				if(MetricConverter.ConvertValueToPixels(tw, unitType) > GlobalApplicationSettings.CurrentDocument.Height)
+				double th = double.Parse(height.Text);
+				if(MetricConverter.ConvertValueToPixels(th, unitType) > GlobalApplicationSettings.CurrentDocument.Height)
 					Height = GlobalApplicationSettings.CurrentDocument.Height;
-				if(MetricConverter.ConvertValueToPixels(tw, unitType) < 16)
+				if(MetricConverter.ConvertValueToPixels(th, unitType) < 16)
 					Height = 16;
 				if(keepHWRatio.Checked) 
 				{
 					// The inverse ratio is used here, so the width follows from the entered
 					// height.
 					double ratio = (double)so.Step4Image.Width / (double)so.Step4Image.Height;
-					int rash = 0;
+					int ratioWidth = 0;
 					if(MeasurementUnit == ProjectMeasurementUnitType.PIXELS)
-						rash = (int)Math.Round(double.Parse(this.height.Text) * ratio);
+						ratioWidth = (int)Math.Round(double.Parse(this.height.Text) * ratio);
 					else
-						rash = MetricConverter.ConvertValueToPixels(double.Parse(this.height.Text) * ratio, this.unitType);
+						ratioWidth = MetricConverter.ConvertValueToPixels(double.Parse(this.height.Text) * ratio, this.unitType);
 					int mw = GlobalApplicationSettings.CurrentDocument.Width;
 					int mh = GlobalApplicationSettings.CurrentDocument.Height;
-					Size sizes = MetricConverter.ValidateSizesInPixels(rash, Height, mw, mh);
+					Size sizes = MetricConverter.ValidateSizesInPixels(ratioWidth, Height, mw, mh);
 					Width = sizes.Width;
 					Height = sizes.Height;
 				}
