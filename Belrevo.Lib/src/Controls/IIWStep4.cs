@@ -578,7 +578,7 @@ namespace Belrevo.Lib.Controls
 			{
 				// The pixel value is converted to the current unit and shown with up to four
 				// decimals.
-				width.Text = MetricConverter.ConvertValue((int)value, 
+				width.Text = MetricConverter.ConvertValue(value, 
 					ProjectMeasurementUnitType.PIXELS, this.unitType).ToString("#0.####");
 			}
 		}
@@ -593,7 +593,7 @@ namespace Belrevo.Lib.Controls
 
 			set 
 			{
-				height.Text = MetricConverter.ConvertValue((int)value, 
+				height.Text = MetricConverter.ConvertValue(value, 
 					ProjectMeasurementUnitType.PIXELS, this.unitType).ToString("#0.####");
 			}
 		}
@@ -608,7 +608,7 @@ namespace Belrevo.Lib.Controls
 				// the new unit.
 				int w = this.Width;
 				int h = this.Height;
-				this.unitType = (ProjectMeasurementUnitType)value;
+				this.unitType = value;
 				this.unitOfMeasurement.SelectedIndex = (int)value;
 				this.Width = w;
 				this.Height = h;
