@@ -654,7 +654,7 @@ namespace Belrevo.Lib.Controls
 
 			Rectangle colorWheelRectangle = new Rectangle(0,0, panel1.Width, panel1.Height);
 			int radius = 0;
-			using (GraphicsPath graphics = new GraphicsPath()) 
+			using (GraphicsPath path = new GraphicsPath()) 
 			{
 				// The radius comes from the shorter side so the circle fits the panel. An 88 × 88
 				// panel gives a radius of 44, with the centre at (44, 44).
@@ -662,8 +662,8 @@ namespace Belrevo.Lib.Controls
 				centerPoint = colorWheelRectangle.Location;
 				centerPoint.Offset(radius, radius);
 				colorPoint = centerPoint;
-				graphics.AddEllipse(colorWheelRectangle);
-				colorRegion = new Region(graphics);
+				path.AddEllipse(colorWheelRectangle);
+				colorRegion = new Region(path);
 			}
 
 	
