@@ -85,10 +85,10 @@ namespace Belrevo.Lib.Drawing.Print
 			 return (int)(B + (G << 8) + (R << 16) + (A << 24));
 		}
 
-		private static unsafe PixelData* PixelAt(byte* pBase, int width, int x, int y) 
+		private static unsafe PixelData* PixelAt(byte* pBase, int stride, int x, int y) 
 		{ 
 			// Determine address of pixel
-			PixelData* pPixel = (PixelData*)(pBase + y*width + x*sizeof(PixelData));
+			PixelData* pPixel = (PixelData*)(pBase + y*stride + x*sizeof(PixelData));
 			return pPixel;
 		}
 
