@@ -82,14 +82,13 @@ namespace Belrevo.Lib.Drawing.Print
 		{
 			 // Packs bytes with blue lowest and alpha highest; alpha at 128 or more makes the
 			 // result negative.
-			 return (int)(B + (G << 8) + (R << 16) + (A << 24));
+			 return B + (G << 8) + (R << 16) + (A << 24);
 		}
 
 		private static unsafe PixelData* PixelAt(byte* pBase, int stride, int x, int y) 
 		{ 
 			// Determine address of pixel
-			PixelData* pPixel = (PixelData*)(pBase + y*stride + x*sizeof(PixelData));
-			return pPixel;
+			return (PixelData*)(pBase + y*stride + x*sizeof(PixelData));
 		}
 
 		private static unsafe bool CheckPixel(byte *px, byte* startcolor)
