@@ -289,22 +289,22 @@ namespace Belrevo.Lib.Controls
 		{
 			int x = pictureBox1.Image.Width / 2;
 			int y = pictureBox1.Image.Height / 2;
-			Bitmap bmp2 = new Bitmap(pictureBox1.Image.Width, pictureBox1.Image.Height);
-			Graphics g2 = Graphics.FromImage(bmp2);
+			Bitmap bmp = new Bitmap(pictureBox1.Image.Width, pictureBox1.Image.Height);
+			Graphics g = Graphics.FromImage(bmp);
 			// The canvas keeps the original size, so rotated corners are clipped and uncovered
 			// areas stay black.
-			g2.Clear(Color.Black);
+			g.Clear(Color.Black);
 			
 			int angle = (int) rotateUpDown.Value;
 			
 			Matrix matrix = new Matrix();
 			// Rotation is about the image centre. For a 400x300 image that is (200,150).
 			matrix.RotateAt((float)angle, new PointF(x,y));
-			g2.Transform = matrix;
-			g2.DrawImage(pictureBox1.Image, 0,0, pictureBox1.Image.Width, pictureBox1.Image.Height);
-			g2.Dispose();
+			g.Transform = matrix;
+			g.DrawImage(pictureBox1.Image, 0,0, pictureBox1.Image.Width, pictureBox1.Image.Height);
+			g.Dispose();
 			matrix.Dispose();
-			RefreshImage(bmp2);
+			RefreshImage(bmp);
 			this.Cursor = System.Windows.Forms.Cursors.Default;
 		}
 
