@@ -51,16 +51,16 @@ namespace Belrevo.Lib.Controls.Materials
 			// Create the "Empty" image thats used when a material is 
 			// undefined.
 			nullImage = new Bitmap(materialPanel.Width, materialPanel.Height);
-			Graphics graphics1 = Graphics.FromImage(nullImage);
-			graphics1.Clear(Color.White);
-			graphics1.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
-			Pen pen1 = new Pen(Color.FromArgb(128,128,128), 4);
+			Graphics g = Graphics.FromImage(nullImage);
+			g.Clear(Color.White);
+			g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
+			Pen pen = new Pen(Color.FromArgb(128,128,128), 4);
 			// The lines start at -2 so that the 4-pixel anti-aliased pen fully covers the corners
 			// of the X.
-			graphics1.DrawLine(pen1, -2, -2, materialPanel.Width, materialPanel.Height);
-			graphics1.DrawLine(pen1, -2, materialPanel.Height, materialPanel.Width, -2);
-			graphics1.Dispose();
-			pen1.Dispose();
+			g.DrawLine(pen, -2, -2, materialPanel.Width, materialPanel.Height);
+			g.DrawLine(pen, -2, materialPanel.Height, materialPanel.Width, -2);
+			g.Dispose();
+			pen.Dispose();
 
 		}
 		public ColorLinkControl(ColorMaterialMapItem mapItem, ColorMaterialMapItem defaultItem )
@@ -86,14 +86,14 @@ namespace Belrevo.Lib.Controls.Materials
 
 			// Build a "NULL" image, which is just an X over a background 
 			// of the parent window color (white) 
-			Graphics graphics1 = Graphics.FromImage(nullImage);
-			graphics1.Clear(Color.White);
-			graphics1.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
-			Pen pen1 = new Pen(Color.FromArgb(128,128,128), 4);
-			graphics1.DrawLine(pen1, -2, -2, materialPanel.Width, materialPanel.Height);
-			graphics1.DrawLine(pen1, -2, materialPanel.Height, materialPanel.Width, -2);
-			graphics1.Dispose();
-			pen1.Dispose();
+			Graphics g = Graphics.FromImage(nullImage);
+			g.Clear(Color.White);
+			g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
+			Pen pen = new Pen(Color.FromArgb(128,128,128), 4);
+			g.DrawLine(pen, -2, -2, materialPanel.Width, materialPanel.Height);
+			g.DrawLine(pen, -2, materialPanel.Height, materialPanel.Width, -2);
+			g.Dispose();
+			pen.Dispose();
 
 			// This constructor reads mapItem.Material straight away, so mapItem must not be null.
 			if(mapItem.Material!=null)
