@@ -313,8 +313,8 @@ namespace Belrevo.Lib.Controls
 				// The delete command is made only after the removal; the history entry pairs it
 				// with the draw command so that undo can restore the layer and take back the
 				// drawing as one step.
-				DeleteLayerDocCmd redoCmd = new DeleteLayerDocCmd( currentLayer );
-				GlobalApplicationSettings.CurrentDocument.History.Add( new MergeRasterDocCmd(redoCmd, cmd ));
+				DeleteLayerDocCmd deleteCmd = new DeleteLayerDocCmd( currentLayer );
+				GlobalApplicationSettings.CurrentDocument.History.Add( new MergeRasterDocCmd(deleteCmd, cmd ));
 
 				GlobalApplicationSettings.CurrentView.CurrentLayer = previousLayer;
 				GlobalApplicationSettings.CurrentView.Refresh(true);
