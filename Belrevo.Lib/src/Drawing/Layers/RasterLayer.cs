@@ -162,7 +162,7 @@ namespace Belrevo.Lib.Drawing.Layers
 			 //ok, buffers have been set, now, re-do the base drawings...
 			 for (int i = 0; i < commands.Count; i++)
 			 {
-				  AbstractRenderingCommand cmd = (AbstractRenderingCommand)commands[i];
+				  AbstractRenderingCommand cmd = commands[i];
 
 				  if (cmd is PathRenderingCommand || cmd is TextRenderingCommand || cmd is DeleteRegionRenderingCommand || cmd is ImageRenderingCommand) cmd.Render(localBuffer);
 				  else if (cmd is ChangeCanvasSizeCommand)
