@@ -30,9 +30,7 @@ namespace Belrevo.Lib.Drawing.Layers
 
 		public override string ToXmlSubString(string param)
 		{
-			 string rs;
-			 rs = "\r\n<Layer layerType='raster'>\r\n\t<LayerName>" + SecurityElement.Escape(name) + "</LayerName>\r\n\t<Order>" + order.ToString() + "</Order>\r\n\t<ImageStoreName>" + param + "</ImageStoreName>\r\n\t<Visible>" + visible.ToString() + "</Visible>\r\n</Layer>\r\n\t\t\t";
-			 return rs;
+			 return "\r\n<Layer layerType='raster'>\r\n\t<LayerName>" + SecurityElement.Escape(name) + "</LayerName>\r\n\t<Order>" + order.ToString() + "</Order>\r\n\t<ImageStoreName>" + param + "</ImageStoreName>\r\n\t<Visible>" + visible.ToString() + "</Visible>\r\n</Layer>\r\n\t\t\t";
 		}
 
 		public void StartPreviewModify()
