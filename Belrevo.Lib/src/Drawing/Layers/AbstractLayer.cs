@@ -102,7 +102,7 @@ namespace Belrevo.Lib.Drawing.Layers
 				commands[i].Dispose();
 		}
 
-		public abstract string ToXmlSubString(string param);
+		public abstract string ToXmlSubString(string imageStoreName);
 
 		/// <summary>
 		/// Records the command on this layer; subclasses then apply it.

@@ -28,9 +28,9 @@ namespace Belrevo.Lib.Drawing.Layers
 			 if (pushedCanvas != null) pushedCanvas.Dispose();
 		}
 
-		public override string ToXmlSubString(string param)
+		public override string ToXmlSubString(string imageStoreName)
 		{
-			 return "\r\n<Layer layerType='raster'>\r\n\t<LayerName>" + SecurityElement.Escape(name) + "</LayerName>\r\n\t<Order>" + order.ToString() + "</Order>\r\n\t<ImageStoreName>" + param + "</ImageStoreName>\r\n\t<Visible>" + visible.ToString() + "</Visible>\r\n</Layer>\r\n\t\t\t";
+			 return "\r\n<Layer layerType='raster'>\r\n\t<LayerName>" + SecurityElement.Escape(name) + "</LayerName>\r\n\t<Order>" + order.ToString() + "</Order>\r\n\t<ImageStoreName>" + imageStoreName + "</ImageStoreName>\r\n\t<Visible>" + visible.ToString() + "</Visible>\r\n</Layer>\r\n\t\t\t";
 		}
 
 		public void StartPreviewModify()

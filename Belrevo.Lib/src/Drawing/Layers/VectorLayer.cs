@@ -171,7 +171,7 @@ namespace Belrevo.Lib.Drawing.Layers
 				brush.Dispose();
 		}
 
-		public override string ToXmlSubString(string param)
+		public override string ToXmlSubString(string imageStoreName)
 		{
 			string s = "";
 			// A textured brush is saved by material reference instead of a colour, so the two
