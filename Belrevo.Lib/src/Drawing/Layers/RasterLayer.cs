@@ -211,20 +211,20 @@ namespace Belrevo.Lib.Drawing.Layers
 			 // The image is copied before the delete command is applied below, so it still holds
 			 // the pixels being removed.
 			 Region rgn = cmd.GenerateClip();
-			 RectangleF size = rgn.GetBounds(localBuffer);
+			 RectangleF bounds = rgn.GetBounds(localBuffer);
 			 // Size is the rounded region bounds; a region smaller than half a pixel rounds to 0,
 			 // which Bitmap rejects.
-			 Bitmap retVal = new Bitmap((int)Math.Round(size.Width), (int)Math.Round(size.Height));
+			 Bitmap retVal = new Bitmap((int)Math.Round(bounds.Width), (int)Math.Round(bounds.Height));
 			 Graphics gr = Graphics.FromImage(retVal);
 			 gr.Clear(Color.Transparent);
 			 Region lclip = rgn.Clone();
 			 // Shifts the clip so the bounds' top-left lands at (0,0); bounds at (30,40) move the
 			 // region by (-30,-40).
-			 lclip.Translate(-size.X, -size.Y);
+			 lclip.Translate(-bounds.X, -bounds.Y);
 			 gr.SetClip(lclip, CombineMode.Intersect);
 			 // Copies the source rectangle matching the bounds onto the origin of the new bitmap,
 			 // inside the shifted clip.
-			 gr.DrawImage(canvas, 0f, 0f, size, GraphicsUnit.Pixel);
+			 gr.DrawImage(canvas, 0f, 0f, bounds, GraphicsUnit.Pixel);
 			 gr.Dispose();
 			 lclip.Dispose();
 			 rgn.Dispose();
@@ -235,14 +235,14 @@ namespace Belrevo.Lib.Drawing.Layers
 
 		public Bitmap CanvasCutData(Region rgn)
 		{
-			 RectangleF size = rgn.GetBounds(localBuffer);
-			 Bitmap retVal = new Bitmap((int)Math.Round(size.Width), (int)Math.Round(size.Height));
+			 RectangleF bounds = rgn.GetBounds(localBuffer);
+			 Bitmap retVal = new Bitmap((int)Math.Round(bounds.Width), (int)Math.Round(bounds.Height));
 			 Graphics gr = Graphics.FromImage(retVal);
 			 gr.Clear(Color.Transparent);
 			 Region lclip = rgn.Clone();
-			 lclip.Translate(-size.X, -size.Y);
+			 lclip.Translate(-bounds.X, -bounds.Y);
 			 gr.SetClip(lclip, CombineMode.Intersect);
-			 gr.DrawImage(canvas, 0f, 0f, size, GraphicsUnit.Pixel);
+			 gr.DrawImage(canvas, 0f, 0f, bounds, GraphicsUnit.Pixel);
 			 gr.Dispose();
 			 lclip.Dispose();
 
@@ -257,14 +257,14 @@ namespace Belrevo.Lib.Drawing.Layers
 
 		public Bitmap CopyData(Region rgn)
 		{
-			 RectangleF size = rgn.GetBounds(localBuffer);
-			 Bitmap retVal = new Bitmap((int)Math.Round(size.Width), (int)Math.Round(size.Height));
+			 RectangleF bounds = rgn.GetBounds(localBuffer);
+			 Bitmap retVal = new Bitmap((int)Math.Round(bounds.Width), (int)Math.Round(bounds.Height));
 			 Graphics gr = Graphics.FromImage(retVal);
 			 gr.Clear(Color.Transparent);
 			 Region lclip = rgn.Clone();
-			 lclip.Translate(-size.X, -size.Y);
+			 lclip.Translate(-bounds.X, -bounds.Y);
 			 gr.SetClip(lclip, CombineMode.Intersect);
-			 gr.DrawImage(canvas, 0f, 0f, size, GraphicsUnit.Pixel);
+			 gr.DrawImage(canvas, 0f, 0f, bounds, GraphicsUnit.Pixel);
 			 gr.Dispose();
 			 lclip.Dispose();
 			 return retVal;
