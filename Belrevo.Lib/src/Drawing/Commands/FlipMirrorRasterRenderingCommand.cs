@@ -10,17 +10,17 @@ namespace Belrevo.Lib.Drawing.Commands {
 	/// </summary>
 	public class FlipMirrorRasterRenderingCommand : AbstractRenderingCommand {
 
-		private Region region1;
-		private Region region2;
+		private Region sourceRegion;
+		private Region targetRegion;
 		private ModifyActionType actionType;
 		private double degrees;
 
 		/// <summary>
 		/// Flips a region and draws it in another (looping effect)
 		/// </summary>
-		public FlipMirrorRasterRenderingCommand(Region region1, Region region2, ModifyActionType actionType) {
-			this.region1 = region1;
-			this.region2 = region2;
+		public FlipMirrorRasterRenderingCommand(Region sourceRegion, Region targetRegion, ModifyActionType actionType) {
+			this.sourceRegion = sourceRegion;
+			this.targetRegion = targetRegion;
 			this.actionType = actionType;
 		}
 
@@ -33,8 +33,8 @@ namespace Belrevo.Lib.Drawing.Commands {
 		}
 
 		public override void Dispose() {
-			if (region1 != null) region1.Dispose();
-			if (region2 != null) region2.Dispose();
+			if (sourceRegion != null) sourceRegion.Dispose();
+			if (targetRegion != null) targetRegion.Dispose();
 		}
 
 		/// <summary>
@@ -44,8 +44,8 @@ namespace Belrevo.Lib.Drawing.Commands {
 		public override bool IsExclusionClip => false;
 
 		public override Region GenerateClip() {
-			// Null for the rotate command, which never sets region2.
-			return region2?.Clone();
+			// Null for the rotate command, which never sets targetRegion.
+			return targetRegion?.Clone();
 		}
 
 		public ModifyActionType ModifyActionType => actionType;
@@ -57,15 +57,15 @@ namespace Belrevo.Lib.Drawing.Commands {
 				Bitmap oldBitmap = (Bitmap)buffer.Clone();
 				// We delete the first region (set to transparent)
 				Graphics g = Graphics.FromImage(buffer);
-				// SourceCopy makes the transparent fill replace the pixels of region1 instead of
+				// SourceCopy makes the transparent fill replace the pixels of sourceRegion instead of
 				// blending over them, so the source area is truly cleared.
 				g.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceCopy;
-				g.FillRegion(Brushes.Transparent, region1);
+				g.FillRegion(Brushes.Transparent, sourceRegion);
 				// Blending is restored so later drawing onto the buffer composites normally.
 				g.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceOver;
 
 				// Get the size of area (in which a clip should be created)
-				RectangleF srcRect = region1.GetBounds(g);
+				RectangleF srcRect = sourceRegion.GetBounds(g);
 
 				// Copy the size of the old area (which will be clipped)
 				Bitmap newBitmap = new Bitmap((int)Math.Round(srcRect.Width), (int)Math.Round(srcRect.Height));
@@ -76,16 +76,16 @@ namespace Belrevo.Lib.Drawing.Commands {
 				// Make the area transparent
 				bg.Clear(Color.Transparent);
 
-				// Clip the original image onto the region1
-				Region clip = region1.Clone();
+				// Clip the original image onto the sourceRegion
+				Region clip = sourceRegion.Clone();
 				// The clip is moved into the small bitmap's coordinates, whose origin is the
-				// top-left of region1's bounds.
+				// top-left of sourceRegion's bounds.
 				clip.Translate(-srcRect.X, -srcRect.Y);
 
 				// Clip the graphics object
 				bg.SetClip(clip, System.Drawing.Drawing2D.CombineMode.Intersect);
 				// Reads from the copy taken before the clear; the buffer itself no longer holds
-				// region1's pixels.
+				// sourceRegion's pixels.
 				bg.DrawImage(oldBitmap, 0, 0, srcRect, GraphicsUnit.Pixel);
 				// libgdiplus does not turn a bitmap that a Graphics has drawn on, so a copy of it is
 				// turned instead.
@@ -103,10 +103,10 @@ namespace Belrevo.Lib.Drawing.Commands {
 				}
 
 				// Draw the new image on top of the old
-				g.SetClip(region2, System.Drawing.Drawing2D.CombineMode.Intersect);
-				// The flipped image is stretched to region2's bounds, so a region2 of another size
+				g.SetClip(targetRegion, System.Drawing.Drawing2D.CombineMode.Intersect);
+				// The flipped image is stretched to targetRegion's bounds, so a targetRegion of another size
 				// scales the content.
-				g.DrawImage(newBitmap, region2.GetBounds(g));
+				g.DrawImage(newBitmap, targetRegion.GetBounds(g));
 
 				// Reset
 				g.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceOver;
