@@ -63,12 +63,12 @@ namespace Belrevo.UI
             Refresh();
 
             // Pause for 3.5 seconds
-            DateTime initTime = DateTime.Now;
-            initTime = initTime.AddSeconds(3.5);
+            DateTime endTime = DateTime.Now;
+            endTime = endTime.AddSeconds(3.5);
 
             while (true)
             {
-                if (initTime < DateTime.Now)
+                if (endTime < DateTime.Now)
                     break;
             }
 
