@@ -649,7 +649,7 @@ namespace Belrevo.UI
 			// 
 			this.closeAllMenuItem.Index = 0;
 			this.closeAllMenuItem.Text = "&Close All";
-			this.closeAllMenuItem.Click += new System.EventHandler(this.menuItem4_Click);
+			this.closeAllMenuItem.Click += new System.EventHandler(this.closeAllMenuItem_Click);
 			// 
 			// helpMenu
 			// 
@@ -1142,7 +1142,7 @@ namespace Belrevo.UI
 			GlobalApplicationSettings.CurrentView.PromoteCurrentSelection();
 		}
 
-		private void menuItem4_Click(object sender, System.EventArgs e)
+		private void closeAllMenuItem_Click(object sender, System.EventArgs e)
 		{
 			// Each window is closed from the last to the first. MdiChildren is read again on every
 			// pass, so the count drops as windows close.
