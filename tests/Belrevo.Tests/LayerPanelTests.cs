@@ -35,24 +35,24 @@ namespace Belrevo.Tests
 				MasterViewControl view = TestProgram.NewStencil(smi, 40, 40);
 				AbstractLayer layer = view.CurrentLayer;
 				LayerInfoControl panel = Load(layer);
-				TextBox name = (TextBox)TestProgram.Field(panel, "projectName");
-				Button hide = (Button)TestProgram.Field(panel, "promoteToLayerButton");
+				TextBox name = (TextBox)TestProgram.Field(panel, "layerName");
+				Button hide = (Button)TestProgram.Field(panel, "hideLayerButton");
 
 				name.Text = "";
-				Press(panel, "projectName_Leave");
+				Press(panel, "layerName_Leave");
 				Assert.Equal("Layer 1", name.Text);
 				Assert.Equal(0, view.Document.History.Count);
 
 				name.Text = "Sky";
-				Press(panel, "projectName_Leave");
+				Press(panel, "layerName_Leave");
 				Assert.Equal("Sky", layer.Name);
 				TestProgram.Click(smi, "undoMenuItem");
 				Assert.Equal("Layer 1", layer.Name);
 
-				Press(panel, "promoteToLayerButton_Click");
+				Press(panel, "hideLayerButton_Click");
 				Assert.False(layer.Visible);
 				Assert.Equal("Make Visible", hide.Text);
-				Press(panel, "promoteToLayerButton_Click");
+				Press(panel, "hideLayerButton_Click");
 				Assert.True(layer.Visible);
 				Assert.Equal("Hide Layer", hide.Text);
 				TestProgram.Click(smi, "closeAllMenuItem");

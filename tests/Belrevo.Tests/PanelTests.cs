@@ -92,7 +92,7 @@ namespace Belrevo.Tests
 				// Rows show the top layer first.
 				rows.SelectedIndex = 2;
 				Assert.Same(layers[0], view.CurrentLayer);
-				Assert.Equal(layers[0].Name, ((TextBox)Field(GlobalApplicationSettings.LayerInfo, "projectName")).Text);
+				Assert.Equal(layers[0].Name, ((TextBox)Field(GlobalApplicationSettings.LayerInfo, "layerName")).Text);
 
 				// The bottom layer dropped on the top row goes to the top; dropped below the last
 				// row it goes to the bottom.

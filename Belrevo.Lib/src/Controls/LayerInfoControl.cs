@@ -14,9 +14,9 @@ namespace Belrevo.Lib.Controls
 	public class LayerInfoControl : System.Windows.Forms.UserControl
 	{
 		private System.Windows.Forms.Label label1;
-		private System.Windows.Forms.Button promoteToLayerButton;
+		private System.Windows.Forms.Button hideLayerButton;
 		private System.Windows.Forms.Button button1;
-		private System.Windows.Forms.TextBox projectName;
+		private System.Windows.Forms.TextBox layerName;
 		private System.Windows.Forms.Label label7;
 		private System.Windows.Forms.Button mirrorButton;
 		private System.Windows.Forms.Button flipButton;
@@ -36,7 +36,7 @@ namespace Belrevo.Lib.Controls
 			InitializeComponent();
 
 			// Renaming is committed only when the box loses focus, not on every keystroke.
-			projectName.Leave += new EventHandler(projectName_Leave);
+			layerName.Leave += new EventHandler(layerName_Leave);
 		}
 		// ------------------------------------------------------------------
 		/// <summary>
@@ -61,10 +61,10 @@ namespace Belrevo.Lib.Controls
 			this.components = new System.ComponentModel.Container();
 			System.Resources.ResourceManager resources = new System.Resources.ResourceManager(typeof(LayerInfoControl));
 			this.label1 = new System.Windows.Forms.Label();
-			this.promoteToLayerButton = new System.Windows.Forms.Button();
+			this.hideLayerButton = new System.Windows.Forms.Button();
 			this.imageList1 = new System.Windows.Forms.ImageList(this.components);
 			this.button1 = new System.Windows.Forms.Button();
-			this.projectName = new System.Windows.Forms.TextBox();
+			this.layerName = new System.Windows.Forms.TextBox();
 			this.label7 = new System.Windows.Forms.Label();
 			this.mirrorButton = new System.Windows.Forms.Button();
 			this.flipButton = new System.Windows.Forms.Button();
@@ -85,20 +85,20 @@ namespace Belrevo.Lib.Controls
 			this.label1.Text = " Layer Tools and Settings";
 			this.label1.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
 			// 
-			// promoteToLayerButton
+			// hideLayerButton
 			// 
-			this.promoteToLayerButton.Enabled = false;
-			this.promoteToLayerButton.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-			this.promoteToLayerButton.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
-			this.promoteToLayerButton.ImageIndex = 0;
-			this.promoteToLayerButton.ImageList = this.imageList1;
-			this.promoteToLayerButton.Location = new System.Drawing.Point(8, 56);
-			this.promoteToLayerButton.Name = "promoteToLayerButton";
-			this.promoteToLayerButton.Size = new System.Drawing.Size(136, 22);
-			this.promoteToLayerButton.TabIndex = 23;
-			this.promoteToLayerButton.TabStop = false;
-			this.promoteToLayerButton.Text = "Hide Layer";
-			this.promoteToLayerButton.Click += new System.EventHandler(this.promoteToLayerButton_Click);
+			this.hideLayerButton.Enabled = false;
+			this.hideLayerButton.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
+			this.hideLayerButton.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
+			this.hideLayerButton.ImageIndex = 0;
+			this.hideLayerButton.ImageList = this.imageList1;
+			this.hideLayerButton.Location = new System.Drawing.Point(8, 56);
+			this.hideLayerButton.Name = "hideLayerButton";
+			this.hideLayerButton.Size = new System.Drawing.Size(136, 22);
+			this.hideLayerButton.TabIndex = 23;
+			this.hideLayerButton.TabStop = false;
+			this.hideLayerButton.Text = "Hide Layer";
+			this.hideLayerButton.Click += new System.EventHandler(this.hideLayerButton_Click);
 			// 
 			// imageList1
 			// 
@@ -121,14 +121,14 @@ namespace Belrevo.Lib.Controls
 			this.button1.Text = "Merge Layer";
 			this.button1.Click += new System.EventHandler(this.button1_Click);
 			// 
-			// projectName
+			// layerName
 			// 
-			this.projectName.Enabled = false;
-			this.projectName.Location = new System.Drawing.Point(48, 24);
-			this.projectName.Name = "projectName";
-			this.projectName.Size = new System.Drawing.Size(96, 20);
-			this.projectName.TabIndex = 26;
-			this.projectName.Text = "";
+			this.layerName.Enabled = false;
+			this.layerName.Location = new System.Drawing.Point(48, 24);
+			this.layerName.Name = "layerName";
+			this.layerName.Size = new System.Drawing.Size(96, 20);
+			this.layerName.TabIndex = 26;
+			this.layerName.Text = "";
 			// 
 			// label7
 			// 
@@ -214,10 +214,10 @@ namespace Belrevo.Lib.Controls
 			this.Controls.Add(this.rotateUpDown);
 			this.Controls.Add(this.mirrorButton);
 			this.Controls.Add(this.flipButton);
-			this.Controls.Add(this.projectName);
+			this.Controls.Add(this.layerName);
 			this.Controls.Add(this.label7);
 			this.Controls.Add(this.button1);
-			this.Controls.Add(this.promoteToLayerButton);
+			this.Controls.Add(this.hideLayerButton);
 			this.Controls.Add(this.label1);
 			this.Name = "LayerInfoControl";
 			this.Size = new System.Drawing.Size(150, 192);
@@ -231,12 +231,12 @@ namespace Belrevo.Lib.Controls
 		// ------------------------------------------------------------------
 		public void EnableControl( bool enable )
 		{
-			projectName.Enabled = enable;
+			layerName.Enabled = enable;
 			flipButton.Enabled = enable;
 			mirrorButton.Enabled = enable;
 			rotateButton.Enabled = enable;
 			rotateUpDown.Enabled = enable;
-			promoteToLayerButton.Enabled = enable;
+			hideLayerButton.Enabled = enable;
 			button1.Enabled = enable;
 			// With no layer loaded, the merge/convert caption is left unchanged.
 			if(currentLayer != null)
@@ -255,11 +255,11 @@ namespace Belrevo.Lib.Controls
 		public void RefreshData()
 		{
 			// currentLayer must be set first; this method does not check for null.
-			projectName.Text = currentLayer.Name;
+			layerName.Text = currentLayer.Name;
 			if( currentLayer.Visible )
-				promoteToLayerButton.Text = "Hide Layer";
+				hideLayerButton.Text = "Hide Layer";
 			else
-				promoteToLayerButton.Text = "Make Visible";
+				hideLayerButton.Text = "Make Visible";
 
 			EnableControl(true);
 
@@ -275,19 +275,19 @@ namespace Belrevo.Lib.Controls
 			RefreshData();
 		}
 		// ------------------------------------------------------------------
-		private void promoteToLayerButton_Click(object sender, System.EventArgs e)
+		private void hideLayerButton_Click(object sender, System.EventArgs e)
 		{
 			GlobalApplicationSettings.CurrentView.Focus();
 			// The button's own caption holds the visibility state: a caption containing "Hide"
 			// means the layer is visible now.
-			if( promoteToLayerButton.Text.IndexOf("Hide") >= 0 )
+			if( hideLayerButton.Text.IndexOf("Hide") >= 0 )
 			{
-				promoteToLayerButton.Text = "Make Visible";
+				hideLayerButton.Text = "Make Visible";
 				currentLayer.Visible = false;
 			}
 			else
 			{
-				promoteToLayerButton.Text = "Hide Layer";
+				hideLayerButton.Text = "Hide Layer";
 				currentLayer.Visible = true;
 			}
 			GlobalApplicationSettings.CurrentView.Refresh(true);
@@ -384,18 +384,18 @@ namespace Belrevo.Lib.Controls
 			GlobalApplicationSettings.CurrentView.Focus();
 		}
 		// ------------------------------------------------------------------
-		private void projectName_Leave(object sender, EventArgs e)
+		private void layerName_Leave(object sender, EventArgs e)
 		{
 			// An empty name is refused and the field goes back to the current name; nothing is
 			// added to history, nor for a name left as it was.
-			if(projectName.Text.Length == 0)
-				projectName.Text = currentLayer.Name;
-			else if(projectName.Text != currentLayer.Name)
+			if(layerName.Text.Length == 0)
+				layerName.Text = currentLayer.Name;
+			else if(layerName.Text != currentLayer.Name)
 			{
 				// The rename command is recorded before the name changes, so it can keep the old
 				// name for undo.
 				GlobalApplicationSettings.CurrentDocument.History.Add(new UndoRenameDocCmd(currentLayer));
-				currentLayer.Name = projectName.Text;
+				currentLayer.Name = layerName.Text;
 				GlobalApplicationSettings.LayerControl.RefreshNames();
 			}
 			GlobalApplicationSettings.CurrentView.Focus();
@@ -407,7 +407,7 @@ namespace Belrevo.Lib.Controls
 			// the second button's caption keeps the old layer's type.
 			EnableControl(false);
 			currentLayer = null;
-			projectName.Text = "";
+			layerName.Text = "";
 		}
 		// ------------------------------------------------------------------
 		#endregion
