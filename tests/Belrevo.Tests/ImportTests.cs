@@ -150,7 +150,7 @@ namespace Belrevo.Tests
 					Panel bar = (Panel)TestProgram.Field(step4, "panel2");
 					TestProgram.Call(step4, "panel1_MouseDown", wheel, new MouseEventArgs(MouseButtons.Left, 1, Math.Min(wheel.Width, wheel.Height) - 2, wheel.Height / 2, 0));
 					TestProgram.Call(step4, "panel2_MouseDown", bar, new MouseEventArgs(MouseButtons.Left, 1, bar.Width / 2, 0, 0));
-					((TextBox)TestProgram.Field(step4, "projectName")).Text = "Stencil";
+					((TextBox)TestProgram.Field(step4, "layerName")).Text = "Stencil";
 					atStep4 = NextAndFinish(dlg);
 					Press(dlg, "finishButton");
 				});

@@ -27,7 +27,7 @@ namespace Belrevo.Lib.Controls
 		private System.Windows.Forms.RadioButton cutoutLinesRadioButton;
 		private System.Windows.Forms.NumericUpDown toolSizeUpDown;
 		private System.Windows.Forms.Label label2;
-		private System.Windows.Forms.TextBox projectName;
+		private System.Windows.Forms.TextBox layerName;
 		private System.Windows.Forms.Label label7;
 		private System.Windows.Forms.TextBox width;
 		private System.Windows.Forms.Label label3;
@@ -62,7 +62,7 @@ namespace Belrevo.Lib.Controls
 			unitOfMeasurement.SelectedIndexChanged += new EventHandler(this.unitOfMeasurement_SelectedIndexChanged);
 
 			// The default name uses the document's layer number.
-			projectName.Text = "Layer " + Belrevo.Lib.DataObjects.GlobalApplicationSettings.CurrentDocument.GetLayerNumber().ToString();
+			layerName.Text = "Layer " + Belrevo.Lib.DataObjects.GlobalApplicationSettings.CurrentDocument.GetLayerNumber().ToString();
 			unitOfMeasurement.SelectedIndex = 0;
 			panel1.Paint += new PaintEventHandler(panel1_Paint);
 			panel2.Paint += new PaintEventHandler(panel2_Paint);
@@ -104,7 +104,7 @@ namespace Belrevo.Lib.Controls
 			this.label4 = new System.Windows.Forms.Label();
 			this.width = new System.Windows.Forms.TextBox();
 			this.label3 = new System.Windows.Forms.Label();
-			this.projectName = new System.Windows.Forms.TextBox();
+			this.layerName = new System.Windows.Forms.TextBox();
 			this.label7 = new System.Windows.Forms.Label();
 			this.groupBox2 = new System.Windows.Forms.GroupBox();
 			this.imageWorkPanel = new System.Windows.Forms.Panel();
@@ -221,7 +221,7 @@ namespace Belrevo.Lib.Controls
 			this.groupBox3.Controls.Add(this.label4);
 			this.groupBox3.Controls.Add(this.width);
 			this.groupBox3.Controls.Add(this.label3);
-			this.groupBox3.Controls.Add(this.projectName);
+			this.groupBox3.Controls.Add(this.layerName);
 			this.groupBox3.Controls.Add(this.label7);
 			this.groupBox3.Location = new System.Drawing.Point(8, 296);
 			this.groupBox3.Name = "groupBox3";
@@ -298,13 +298,13 @@ namespace Belrevo.Lib.Controls
 			this.label3.Text = "Width:";
 			this.label3.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
 			// 
-			// projectName
+			// layerName
 			// 
-			this.projectName.Location = new System.Drawing.Point(8, 40);
-			this.projectName.Name = "projectName";
-			this.projectName.Size = new System.Drawing.Size(120, 20);
-			this.projectName.TabIndex = 23;
-			this.projectName.Text = "Untitled";
+			this.layerName.Location = new System.Drawing.Point(8, 40);
+			this.layerName.Name = "layerName";
+			this.layerName.Size = new System.Drawing.Size(120, 20);
+			this.layerName.TabIndex = 23;
+			this.layerName.Text = "Untitled";
 			// 
 			// label7
 			// 
@@ -378,8 +378,8 @@ namespace Belrevo.Lib.Controls
 		public string LayerName {
 			get {
 				// An empty name falls back to the same numbered default used at start-up.
-				if (projectName.Text.Length == 0) return "Layer " + Belrevo.Lib.DataObjects.GlobalApplicationSettings.CurrentDocument.GetLayerNumber().ToString();
-				else return projectName.Text;
+				if (layerName.Text.Length == 0) return "Layer " + Belrevo.Lib.DataObjects.GlobalApplicationSettings.CurrentDocument.GetLayerNumber().ToString();
+				else return layerName.Text;
 			}
 		}
 
