@@ -320,8 +320,8 @@ namespace Belrevo.Lib.Controls
 			double dist = Math.Min(Math.Sqrt(dx * dx + dy * dy), radius);
 			hsv.Hue = HueOf(dx, dy);
 			hsv.Saturation = (int)(dist / radius * 255);
-			if(hsv.value == 0)
-				hsv.value = 255;
+			if(hsv.Value == 0)
+				hsv.Value = 255;
 			ShowMarked();
 		}
 
@@ -331,7 +331,7 @@ namespace Belrevo.Lib.Controls
 		/// </summary>
 		private void PickFromBrightness(int y)
 		{
-			hsv.value = 255 - y * 255 / (brightnessPanel.Height - 1);
+			hsv.Value = 255 - y * 255 / (brightnessPanel.Height - 1);
 			ShowMarked();
 		}
 
@@ -383,7 +383,7 @@ namespace Belrevo.Lib.Controls
 			}
 			e.Graphics.DrawRectangle(Pens.Gray, 0, 0, bar.Width - 1, bar.Height - 1);
 			// The marker is kept whole inside the bar at both ends.
-			int y = (255 - hsv.value) * (bar.Height - 1) / 255;
+			int y = (255 - hsv.Value) * (bar.Height - 1) / 255;
 			DrawMarker(e.Graphics, bar.Width / 2, Math.Min(Math.Max(y, 4), bar.Height - 5));
 		}
 

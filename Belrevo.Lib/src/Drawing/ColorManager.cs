@@ -78,11 +78,9 @@ namespace Belrevo.Lib.Drawing
             get { return saturation; }
             set { saturation = Math.Min(Math.Max(value, 0), 255); }
         }
-        public int value
+        public int Value
         {
             get { return val; }
-            // Inside this setter, value is the incoming argument, not the property of the same
-            // name.
             set { val = Math.Min(Math.Max(value, 0), 255); }
         }
 
@@ -92,11 +90,11 @@ namespace Belrevo.Lib.Drawing
             hue = Math.Min(Math.Max(H, 0), 255); saturation = Math.Min(Math.Max(S, 0), 255); val = Math.Min(Math.Max(V, 0), 255);
         }
 
-        public override string ToString() => string.Format("({0}, {1}, {2})", Hue, Saturation, value);
+        public override string ToString() => string.Format("({0}, {1}, {2})", Hue, Saturation, Value);
 
-        public static bool operator ==(HSV hsv1, HSV hsv2) => hsv1.Hue == hsv2.Hue && hsv1.Saturation == hsv2.Saturation && hsv1.value == hsv2.value;
+        public static bool operator ==(HSV hsv1, HSV hsv2) => hsv1.Hue == hsv2.Hue && hsv1.Saturation == hsv2.Saturation && hsv1.Value == hsv2.Value;
 
-        public static bool operator !=(HSV hsv1, HSV hsv2) => hsv1.Hue != hsv2.Hue || hsv1.Saturation != hsv2.Saturation || hsv1.value != hsv2.value;
+        public static bool operator !=(HSV hsv1, HSV hsv2) => hsv1.Hue != hsv2.Hue || hsv1.Saturation != hsv2.Saturation || hsv1.Value != hsv2.Value;
 
         /// <summary>
         /// Casting null or a non-HSV throws, and the catch turns that into false.
@@ -145,7 +143,7 @@ namespace Belrevo.Lib.Drawing
             // Hue 255 maps to 360 and the modulo folds it to 0, which keeps the sector in 0..5.
             H = ((double)HSV.Hue / 255) * 360 % 360;
             S = (double)HSV.Saturation / 255;
-            V = (double)HSV.value / 255;
+            V = (double)HSV.Value / 255;
 
             if (S == 0)
             {
@@ -342,7 +340,7 @@ namespace Belrevo.Lib.Drawing
                 {
                     // This writes the array element directly. The same assignment through the
                     // indexer would not compile, since the indexer returns a copy of the struct.
-                    hsvColors[i].value = hsv.value;
+                    hsvColors[i].Value = hsv.Value;
                     return;
                 }
             }
