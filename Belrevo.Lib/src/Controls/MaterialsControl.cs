@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.ComponentModel;
 
 using Belrevo.Lib.DataObjects;
-using Belrevo.Lib.DocView;
 using Belrevo.Lib;
 using Belrevo.Lib.Drawing;
 using Belrevo.Lib.Drawing.Materials;

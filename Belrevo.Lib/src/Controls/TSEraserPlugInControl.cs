@@ -6,9 +6,6 @@ namespace Belrevo.Lib.Controls
 	using System.Windows.Forms;
 	using Belrevo.Lib.DataObjects;
 	using Belrevo.Lib.Drawing;
-	using Belrevo.Lib.Drawing.Shapes;
-	using Belrevo.Lib.Drawing.Bitmaps;
-	using Belrevo.Lib.Drawing.Filters;
 	using Belrevo.Lib.Drawing.Layers;
 	using Belrevo.Lib.DialogBoxes;
 	

@@ -3,9 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Belrevo.Lib.DialogBoxes;
 using Belrevo.Lib.Drawing.Layers;
-using Belrevo.Lib.Drawing.Bitmaps;
 using Belrevo.Lib.DataObjects;
-using Belrevo.Lib.Drawing.Shapes;
 using Belrevo.Lib.Drawing.Commands;
 
 namespace Belrevo.Lib.Controls

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using Belrevo.Lib.DialogBoxes;
 using Belrevo.Lib.DataObjects;
-using Belrevo.Lib.Drawing.Shapes;
 
 namespace Belrevo.Lib.Controls
 {

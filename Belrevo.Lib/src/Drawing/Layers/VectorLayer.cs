@@ -8,7 +8,6 @@ using System.Security;
 using System.Drawing.Drawing2D;
 
 using Belrevo.Lib.DataObjects;
-using Belrevo.Lib.Drawing.Tools;
 using Belrevo.Lib.Drawing.Commands;
 using Belrevo.Lib.Drawing.Materials;
 using Belrevo.Lib.Utilities;

@@ -6,7 +6,6 @@ using System.Drawing.Printing;
 
 using Belrevo.Lib.Drawing.Layers;
 using Belrevo.Lib.DataObjects;
-using Belrevo.Lib.VectorUtilities;
 
 #endregion
 
