@@ -269,8 +269,6 @@ namespace Belrevo.Lib.DataObjects
         public static void LoadAppSettingsFile(string startupPath)
         {
             string path = startupPath + "\\app_config.xml";
-            // RecentColors and RecentFiles have no initializer in this class and must be allocated
-            // before this call, on both paths.
             if (!File.Exists(path))//create one with default settings
             {
                 // Without a file only the recent lists get defaults; every other setting keeps its
